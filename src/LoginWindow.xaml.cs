@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Input;
-using  Zaltetec.Monitoring.View.Utility;
 using System.ComponentModel;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;

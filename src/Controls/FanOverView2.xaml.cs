@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Interactivity;
 using Zaltetec.Monitoring.View.Model;
-using Zaltetec.Monitoring.View.Trigger;
 using Zaltetec.Monitoring.View.Provider;
 namespace Zaltetec.Monitoring.View.Controls
 {

@@ -3,11 +3,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Zaltetec.Monitoring.View.Model;
-using Zaltetec.Monitoring.Controls.FanView;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using Zaltetec.Monitoring.Controls.Rectification;
-using Shape = Zaltetec.Monitoring.Controls.FanView.Shape;
 
 namespace Zaltetec.Monitoring.View.Controls
 {

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Windows.Data;
 
-using Log;
+using Zaltetec.Monitoring.Log;
 
 namespace Zaltetec.Monitoring.View.Converters
 {

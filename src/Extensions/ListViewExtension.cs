@@ -9,7 +9,7 @@ using System.Windows.Data;
 using Zaltetec.Monitoring.View.Provider;
 using System.Data;
 using Zaltetec.Monitoring.View.ViewModel;
-using Zaltetec.Monitoring.View.Log;
+using Zaltetec.Monitoring.Log;
 
 namespace Zaltetec.Monitoring.View.Extensions
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.Utility;
-using Zaltetec.Monitoring.Utility.DomainExtensions;
 using Zaltetec.Monitoring.Utility.ViewModel;
 
 namespace Zaltetec.Monitoring.View.HWChannel

@@ -6,7 +6,7 @@ using System.Xml.Linq;
 
 using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.Model;
-using Log;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.Utility;
 
 namespace Zaltetec.Monitoring.View.HWChannel

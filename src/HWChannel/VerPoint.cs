@@ -1,7 +1,6 @@
 using System;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.Utility;
-using Zaltetec.Monitoring.Utility.DomainExtensions;
 using Zaltetec.Monitoring.Utility.ViewModel;
 
 namespace Zaltetec.Monitoring.View.HWChannel

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Xml.Linq;
-using Zaltetec.Monitoring.View.Log;
+using Zaltetec.Monitoring.Log;
 
 namespace Zaltetec.Monitoring.View.Model
 {

@@ -1,4 +1,3 @@
-using Zaltetec.Monitoring.Utility.BaseClass;
 
 namespace Zaltetec.Monitoring.View.Model
 {

@@ -6,7 +6,6 @@ using System.Text;
 
 using Visifire.Charts;
 
-using Zaltetec.Monitoring.View.Config;
 using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.NetEntity;
 using Zaltetec.Monitoring.View.ViewModel;

@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using Visifire.Charts;
-using Visifire.Commons;
-using Visifire.Charts.Themes;
 using System.Data.Common;
 using System.Windows.Shell;
 using System.Globalization;
@@ -16,8 +14,7 @@ using System.Collections.Concurrent;
 using Zaltetec.Monitoring.View.ViewModel;
 using System.Windows.Threading;
 using System.Data.SQLite;
-using Log;
-using Zaltetec.New;
+using Zaltetec.Monitoring.Log;
 
 namespace Zaltetec.Monitoring.View.Model
 {

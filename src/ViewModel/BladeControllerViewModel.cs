@@ -6,8 +6,6 @@ using Zaltetec.Monitoring.View.Model;
 using Visifire.Charts;
 using System.Collections.Concurrent;
 using Zaltetec.Monitoring.Controls;
-using Zaltetec.Monitoring.Win;
-using Zaltetec.Monitoring.Exchange;
 using Zaltetec.Monitoring.View.HWChannel;
 
 namespace Zaltetec.Monitoring.View.ViewModel

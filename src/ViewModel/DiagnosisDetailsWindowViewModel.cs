@@ -1,7 +1,6 @@
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.HWChannel;
 using Zaltetec.Monitoring.View.Model;
-using Zaltetec.Monitoring.View.Properties;
 using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.Views;
 using System;

@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Linq.Expressions;
 
-using Zaltetec.Monitoring.Client.Data;
-using Zaltetec.Monitoring.Client.Entity;
 using Zaltetec.Monitoring.Utility;
 using Zaltetec.Monitoring.Utility.ViewModel;
 

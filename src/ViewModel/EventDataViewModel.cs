@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using Zaltetec.Monitoring.Utility;
-using Log;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.Views;
 using Zaltetec.Monitoring.View.Model;

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using Zaltetec.Monitoring.Client;
-using Zaltetec.Monitoring.View.ConveteUnit;
 using Zaltetec.Monitoring.View.HWChannel;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;

@@ -1,4 +1,3 @@
-using Zaltetec.Monitoring.UI.Controls;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;
@@ -13,7 +12,7 @@ using System.Windows.Controls;
 using System.Linq;
 using System.Xml.Linq;
 using System.IO;
-using Log;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.Utility;
 
 namespace Zaltetec.Monitoring.View.ViewModel

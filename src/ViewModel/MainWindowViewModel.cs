@@ -1,7 +1,6 @@
 using System;
 using Zaltetec.Monitoring.Utility.ViewModel;
 using Zaltetec.Monitoring.Client;
-using Zaltetec.Monitoring.View.Authorization;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;
 using System.Windows;

@@ -11,7 +11,7 @@ using System.Threading;
 using System.Timers;
 using System.Windows.Threading;
 using Visifire.Charts;
-using Zaltetec.Monitoring.View.Log;
+using Zaltetec.Monitoring.Log;
 
 namespace Zaltetec.Monitoring.View.ViewModel
 {

@@ -2,13 +2,10 @@ using System;
 using System.Collections.Generic;
 using Zaltetec.Monitoring.Utility.ViewModel;
 using Zaltetec.Monitoring.View.Controls;
-using Zaltetec.Monitoring.View.Log;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.View.Model;
-using Zaltetec.Monitoring.View.Properties;
 using Zaltetec.Monitoring.View.Provider;
-using Zaltetec.Monitoring.View.Helper;
 using System.Windows;
-using Zaltetec.Monitoring.View.Base;
 
 namespace Zaltetec.Monitoring.View.ViewModel
 {

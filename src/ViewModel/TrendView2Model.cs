@@ -11,15 +11,12 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Zaltetec.Monitoring.View.Converters;
 using Zaltetec.Monitoring.View.Provider;
-using Zaltetec.Monitoring.View.View;
 using Zaltetec.Monitoring.View.Util;
 using Visifire.Charts;
-using Visifire.Commons;
 using System.Windows.Media.Effects;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Model;
 using System.Runtime.Remoting.Messaging;
-using Zaltetec.Monitoring.Utility.Exception;
 
 
 namespace Zaltetec.Monitoring.View.ViewModel

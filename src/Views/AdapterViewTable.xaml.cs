@@ -7,7 +7,7 @@ using System.Windows.Media.Animation;
 using Visifire.Charts;
 using Zaltetec.Monitoring.View.ViewModel;
 using System.Diagnostics;
-using Log;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.Util;
 using Zaltetec.Monitoring.View.Model;

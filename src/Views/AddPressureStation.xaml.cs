@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Zaltetec.Monitoring.View.Provider;
-using Zaltetec.Monitoring.View.MasterCtrls;
-using Log;
-using WPF.DazzleUI2.Window;
-using Zaltetec.Monitoring.Utility.Tree;
-using Zaltetec.Monitoring.View.Controls.Charts;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.View.ViewModel;
 using WPF.DazzleUI2.Util;
 using Visifire.Charts;

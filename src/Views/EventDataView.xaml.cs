@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using Zaltetec.Monitoring.View.ViewModel;
-using Zaltetec.Monitoring.View.TempModel;
 using Zaltetec.Monitoring.View.Util;
 using Zaltetec.Monitoring.View.Provider;
 using System.Windows.Threading;

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.ViewModel;
-using Zaltetec.Monitoring.Entity;
-using Zaltetec.Monitoring.View.Common;
 using Zaltetec.Monitoring.View.Model;
 using System.Collections.ObjectModel;
 

@@ -2,10 +2,8 @@ using System.Windows.Controls;
 using System.Windows;
 using Zaltetec.Monitoring.View.ViewModel;
 using Zaltetec.Monitoring.View.Provider;
-using Zaltetec.Monitoring.View.Log;
+using Zaltetec.Monitoring.Log;
 using Zaltetec.Monitoring.View.Model;
-using Zaltetec.Monitoring.View.MessageBox;
-using Zaltetec.Monitoring.View.Helper;
 using System.Windows.Threading;
 
 namespace Zaltetec.Monitoring.View.Views
