@@ -198,15 +198,40 @@ namespace Zaltetec.Monitoring.View
         /// <param name="e"></param>
         private void hopeCloud_Login(object sender, RoutedEventArgs e)
         {
+                string account = txtCldPhoneNum.Text.Trim(), password = pbCldPassword.Password;
+                if (account.Length == 0 || password.Length == 0)
+                {
+                    MainWindowViewModel.ShowMessageBox(this, "请输入账户和密码！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
+                }
                 this.Cursor = Cursors.Wait;
 
                 var currentModel = MainWindowViewModel.Instance;
-                currentModel.CurrentUser = "user2";
+                currentModel.CurrentUser = account;
                 currentModel.LoginTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 TcpProvider.Instance.LoadCfg();
+                TcpProvider.Instance.LoadWindFieldParamCfg();
                 CldTcpProvider.Instance.PresentSoftwareType = SoftwareType.hopeView;//默认为hopeView
                 CldTcpProvider.Instance.PresentServerType = ServerType.SingleDFIG;//默认为SingleDFIG
                 TcpProvider.Instance.PresentServerType = ServerType.SingleDFIG;//默认为SingleDFIG
+                TcpProvider.Instance.ServerIp = Util.ConfigMgr.GetAppSetting("ServerIP");
+                TcpProvider.Instance.Password = password;
+                ConnectError error;
+                if (!CldTcpProvider.Instance.Open(account, password, TcpProvider.Instance.ServerIp, account, out error) || !TcpProvider.Instance.Login_hopeView(0))
+                {
+                    this.Cursor = Cursors.Arrow;
+                    string reason;
+                    if (error != ConnectError.LoginFailed || !CldTcpProvider.Instance.ErrorDic.TryGetValue(CldTcpProvider.Instance.LoginErrorCode, out reason))
+                    {
+                        reason = "连接服务器失败";
+                    }
+                    MainWindowViewModel.ShowMessageBox(this, reason, "登录失败", MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
+                // 按登录账户的角色设置权限
+                CldTcpProvider.Instance.UserRole = CldTcpProvider.Instance.UserRole;
+                currentModel.IsUpLevel3 = CldTcpProvider.Instance.UserRole > 3;
+                currentModel.CurrentPassword = System.Text.Encoding.Default.GetBytes(password);
                 pbCldPassword.Clear();
                 // Hidden before the main window opens; ShowDialog blocks until that window closes,
                 // after which the link is closed and the application shuts down.
@@ -217,6 +242,7 @@ namespace Zaltetec.Monitoring.View
                 // Close only hides here because Closing cancels it; Shutdown below ends the
                 // process.
                 Close();
+                CldTcpProvider.Instance.SendLogoutMsg();
                 TcpProvider.Instance.Close();
                 this.Cursor = Cursors.Arrow;
                 Application.Current.Shutdown();

@@ -330,10 +330,13 @@ namespace Zaltetec.Monitoring.View
 
         private void DealWith_NewMessage(object sender, MouseButtonEventArgs e)
         {
-            MessageBox.Show("123");
+            MainWindowViewModel.ShowMessageBox(this, MainWindowViewModel.Instance.PresentMessage, "消息", MessageBoxButton.OK, MessageBoxImage.Information, false);
         }
         public void SelectionDgnss()
         {
+            // 跳转到智能诊断页（第7个页签）并查询一天内的诊断
+            tabcontrol.SelectedIndex = 6;
+            IntllgntDgnssView.QueryOneDay();
         }
 
         private void HelpInfo_Closed(object sender, RoutedEventArgs e)
@@ -347,6 +350,28 @@ namespace Zaltetec.Monitoring.View
         {
             //点击当前用户按钮弹出退出等选项
             ((System.Windows.Controls.Primitives.Popup)popCurrUser).IsOpen = true;
+        }
+
+        private void btn_UserInfo(object sender, RoutedEventArgs e)
+        {
+            popCurrUser.IsOpen = false;
+            NormalUserView userview = new NormalUserView();
+            userview.Owner = this;
+            userview.ShowDialog();
+        }
+
+        /// <summary>
+        /// 注销：通知服务器后重新启动程序回到登录界面，本程序随主窗口关闭而退出
+        /// </summary>
+        private void btn_Logout(object sender, RoutedEventArgs e)
+        {
+            popCurrUser.IsOpen = false;
+            if (MainWindowViewModel.ShowMessageBox(this, "确定要注销当前用户吗？", "请确认", MessageBoxButton.YesNo, MessageBoxImage.Question, false) == true)
+            {
+                CldTcpProvider.Instance.SendLogoutMsg();
+                Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location);
+                this.CloseAll();
+            }
         }
     }
 }

@@ -15,15 +15,15 @@ namespace Zaltetec.Monitoring.View.Controls
     public partial class FanOverView2 : UserControl
     {
         public static readonly DependencyProperty DescProperty =
-            DependencyProperty.Register("Desc", typeof(string), typeof(FanOverview), new PropertyMetadata(string.Empty));
+            DependencyProperty.Register("Desc", typeof(string), typeof(FanOverView2), new PropertyMetadata(string.Empty));
 
         public static readonly DependencyProperty ValueProperty =
-            DependencyProperty.Register("Value", typeof(float), typeof(FanOverview), new PropertyMetadata(ValueChanged));
+            DependencyProperty.Register("Value", typeof(float), typeof(FanOverView2), new PropertyMetadata(ValueChanged));
 
 
 
         public static readonly DependencyProperty ShowAdonerProperty =
-            DependencyProperty.Register("ShowAdoner", typeof(bool), typeof(FanOverview), new PropertyMetadata(false, ValueChanged));
+            DependencyProperty.Register("ShowAdoner", typeof(bool), typeof(FanOverView2), new PropertyMetadata(false, ValueChanged));
 
         public FanOverView2()
         {
@@ -73,7 +73,7 @@ namespace Zaltetec.Monitoring.View.Controls
         static void ValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
 
-            var uc = d as FanOverview;
+            var uc = d as FanOverView2;
             if (!uc.IsLoaded)
                 return;
             //值改变，刷新
@@ -99,7 +99,7 @@ namespace Zaltetec.Monitoring.View.Controls
                         return;
                     var path = string.Format("Points[{0}].PercentValue", (int)e.NewValue);
                     var binding = new Binding(path) { Source = fan };
-                    BindingOperations.SetBinding(uc, FanOverview.ValueProperty, binding);
+                    BindingOperations.SetBinding(uc, ValueProperty, binding);
                     break;
             }
         }

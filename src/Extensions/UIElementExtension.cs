@@ -32,5 +32,18 @@ namespace Zaltetec.Monitoring.View.Extensions
 
             return null;
         }
+
+        /// <summary>
+        /// 树节点的层级：根节点为0
+        /// </summary>
+        public static int GetDepth(this TreeViewItem item)
+        {
+            int depth = 0;
+            while ((item = ItemsControl.ItemsControlFromItemContainer(item) as TreeViewItem) != null)
+            {
+                depth++;
+            }
+            return depth;
+        }
     }
 }

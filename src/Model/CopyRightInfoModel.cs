@@ -59,6 +59,8 @@ namespace Zaltetec.Monitoring.View.Model
                 }
                 else
                 {
+                    // 不在横幅显示，关于对话框仍显示授权状态
+                    this.Content = "授权正常";
                     this.DoShow = false;
                 }
             }

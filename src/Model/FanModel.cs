@@ -127,6 +127,7 @@ namespace Zaltetec.Monitoring.View.Model
             get
             {
                 if (this.Status == FanSts.Nodata ||
+                    this.Status == FanSts.Fail ||
                     this.Status == FanSts.FailInv ||
                     this.Status == FanSts.Loss ||
                     this.Status == FanSts.UnknownProtocol ||
@@ -236,6 +237,7 @@ namespace Zaltetec.Monitoring.View.Model
                 // not communicating.
                 case DisplayMode.CommFail:
                     if (this.Status == FanSts.Nodata ||
+                        this.Status == FanSts.Fail ||
                         this.Status == FanSts.Loss ||
                         this.Status == FanSts.UnknownProtocol ||
                         this.Status == FanSts.FailInv)

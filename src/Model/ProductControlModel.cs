@@ -19,24 +19,32 @@ namespace Zaltetec.Monitoring.View.Model
     /// </summary>
     internal class ProductControlModel
     {
-        private static Brush brushComOK = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#32D103"));
-        private static Brush brushAlarm = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#D72C34"));
         /// <summary>
         /// Indexed by the state switch in the refresh methods: 0 Nodata, 1 Nodata1, 2 ComOK, 3
         /// Fail/FailInv/UnknownProtocol, 4 Alarm, 5 Warn/WarnStop, 6 Stop and any other state.
         /// Keeping seven entries in this order matters, since an index past the end throws inside
         /// the refresh and is only logged.
         /// </summary>
-        public static Brush[] BrushColmArray = new Brush[7] 
+        public static Brush[] BrushColmArray { get { return ColmBrushes.BrushColmArray; } }
+
+        /// <summary>
+        /// 柱色画刷，首次取色时才创建
+        /// </summary>
+        private static class ColmBrushes
         {
-            Brushes.Gray, 
-            Brushes.Black, 
-            brushComOK, 
-            Brushes.Gray, 
-            brushAlarm, 
-            Brushes.Orange, 
-            Brushes.Black 
-        };
+            private static Brush brushComOK = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#32D103"));
+            private static Brush brushAlarm = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#D72C34"));
+            public static Brush[] BrushColmArray = new Brush[7] 
+            {
+                Brushes.Gray, 
+                Brushes.Black, 
+                brushComOK, 
+                Brushes.Gray, 
+                brushAlarm, 
+                Brushes.Orange, 
+                Brushes.Black 
+            };
+        }
 
         private Zaltetec.Monitoring.View.ViewModel.ProductControlViewModel productControlViewModel;
         private Dispatcher dispatcher;

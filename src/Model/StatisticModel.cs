@@ -193,10 +193,6 @@ namespace Zaltetec.Monitoring.View.Model
         }
 
         private double daycumulativeGeneratCapacity = 0;
-        /// <summary>
-        /// This setter stores the value but raises no PropertyChanged, so bindings to it refresh
-        /// only when something else triggers a reread.
-        /// </summary>
         public double DayCumulativeGeneratCapacity
         {
             get
@@ -207,7 +203,8 @@ namespace Zaltetec.Monitoring.View.Model
             {
                 if (daycumulativeGeneratCapacity != value)
                 {
-                   daycumulativeGeneratCapacity = value;                  
+                   daycumulativeGeneratCapacity = value;
+                   this.NotifyPropertyChanged(() => DayCumulativeGeneratCapacity);
                 }
             }
         }
@@ -260,7 +257,8 @@ namespace Zaltetec.Monitoring.View.Model
             {
                 if (cumulativeGeneratCapacity != value)
                 {
-                    cumulativeGeneratCapacity = value;    
+                    cumulativeGeneratCapacity = value;
+                    this.NotifyPropertyChanged(() => CumulativeGeneratCapacity);
                 }
             }
         }

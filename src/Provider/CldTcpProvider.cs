@@ -12,6 +12,7 @@ using System.Windows.Threading;
 using System.Windows.Input;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Windows;
 using System.ComponentModel;
 
@@ -86,6 +87,25 @@ namespace Zaltetec.Monitoring.View.Provider
 
         #endregion
 
+        /// <summary>
+        /// 经 clientcomm 发送报文并记下请求，返回本报文的识别码(发送失败为0)
+        /// </summary>
+        public unsafe uint PostDataEx(ushort msgtype, byte[] buff, int len, IGetBuffer request, int servertype)
+        {
+            uint identifycode;
+            fixed (byte* ptr = buff)
+            {
+                identifycode = PostHwCommMsgEx(servertype, 0, msgtype, ptr, len);
+            }
+            Dictionary<uint, IGetBuffer> requests = servertype == 0 ? RequestList : CldRequestList;
+            lock (requests)
+            {
+                // 识别码依次递增，只保留最近的100个请求
+                requests.Remove(identifycode - 100);
+                requests[identifycode] = request;
+            }
+            return identifycode;
+        }
 
         #endregion CommInterface
         #region Properties
@@ -260,7 +280,7 @@ namespace Zaltetec.Monitoring.View.Provider
             {
                 try
                 {
-                    return "未知角色";
+                    return string.IsNullOrEmpty(PresentPhoneNum) ? "未知角色" : PresentPhoneNum;
                 }
                 catch (Exception)
                 {
@@ -547,7 +567,8 @@ namespace Zaltetec.Monitoring.View.Provider
             hw.FieldName = windfeildname;
             hw.Adapters = adapters;
             byte[] buff = hw.GetBuffer();
-            return -1;
+            uint identifycode = this.PostDataEx(1008, buff, buff.Length, hw, 0);
+            return (int)identifycode;
         }
 
         public int SendGetFaultStatisticMsg(short wfid, FaultRecordType type, int year, int requestdata = 0)
@@ -571,7 +592,12 @@ namespace Zaltetec.Monitoring.View.Provider
 
         public int SendSetUserInfoMsg(UserModel user)
         {
-            return -1;
+            HWNTP_SET_USER_INFO_REQUEST hw = new HWNTP_SET_USER_INFO_REQUEST();
+            hw.CellPhoneNumber = user.Username;
+            hw.Password = Encoding.UTF8.GetBytes(user.Password);
+            byte[] buff = hw.GetBuffer();
+            uint identifycode = this.PostDataEx(65, buff, buff.Length, hw, 0);
+            return (int)identifycode;
         }
 
         public int SendHeartBeatMsg(int servertype = 0)
@@ -1063,8 +1089,28 @@ namespace Zaltetec.Monitoring.View.Provider
         }
 
 
+        /// <summary>
+        /// 把服务器的产品定义包(zip，条目名为 大类/小类/协议/槽号_名称)放入ParamListBuffer
+        /// </summary>
         public void RefreshCfg(object para)
         {
+            using (ZipArchive zip = new ZipArchive(new MemoryStream((byte[])para)))
+            {
+                foreach (ZipArchiveEntry entry in zip.Entries)
+                {
+                    string[] names = entry.FullName.Split('/');
+                    ProductType pt = new ProductType { BigType = names[0], SmallType = names[1], Protocol = names[2] };
+                    if (!ParamListBuffer.ContainsKey(pt))
+                    {
+                        ParamListBuffer.Add(pt, Enumerable.Repeat(new byte[1], 11).ToList());
+                    }
+                    using (MemoryStream ms = new MemoryStream())
+                    {
+                        entry.Open().CopyTo(ms);
+                        ParamListBuffer[pt][int.Parse(names[3].Split('_')[0])] = ms.ToArray();
+                    }
+                }
+            }
         }
 
 
@@ -1196,9 +1242,19 @@ namespace Zaltetec.Monitoring.View.Provider
         #endregion CldTcpProvider
 
         #region 服务器交互
+        /// <summary>
+        /// 向服务器取产品定义包(配置文件类型2)
+        /// </summary>
         public void GetFanInfo()
         {
-
+            uint identifycode = (uint)SendGetWFCfgFileMsg(TcpProvider.Instance.WindFieldID, 2, 0);
+            if (SearchRespInList(identifycode))
+            {
+                foreach (var file in ResponseList[identifycode].ResponseList.OfType<GetServerFileConfResponse>())
+                {
+                    RefreshCfg(file.FileDatas);
+                }
+            }
         }
         #endregion 服务器交互
         #region Helper
@@ -1332,10 +1388,34 @@ namespace Zaltetec.Monitoring.View.Provider
         public byte[] FreePassword = null;
         public Int16 FreeCompanyId = -1;
         public int FreeUserID = -1;
+        /// <summary>
+        /// 服务器拒绝登录时的错误码(见ErrorDic)
+        /// </summary>
+        public int LoginErrorCode;
+
+        /// <summary>
+        /// 连接服务器并登录，成功后取产品定义
+        /// </summary>
         public bool Open(string user, string pwd, string Ip, string phonenum, out ConnectError error)
         {
-            
             error = ConnectError.Success;
+            TestAssociateEx(1, new List<string> { Ip }, new List<int> { 60502 }, new List<int> { 0 });
+            uint identifycode = (uint)SendLoginMsg(new int[0], user, Encoding.UTF8.GetBytes(pwd), phonenum, string.Empty);
+            if (identifycode == 0 || !SearchRespInList(identifycode))
+            {
+                error = identifycode == 0 ? ConnectError.Refused : ConnectError.Timeout;
+                return false;
+            }
+            ST_HWNTP_NEW_NOTICE_MSG notice = ResponseList[identifycode].ResponseList[0] as ST_HWNTP_NEW_NOTICE_MSG;
+            if (notice.nNoticeType == 1)
+            {
+                LoginErrorCode = notice.lNoticeReason;
+                error = ConnectError.LoginFailed;
+                return false;
+            }
+            userRole = notice.stNoticeData.lValue;
+            PresentPhoneNum = phonenum;
+            GetFanInfo();
             return true;
         }
         #endregion Helper

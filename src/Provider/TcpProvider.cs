@@ -63,6 +63,10 @@ namespace Zaltetec.Monitoring.View.Provider
         {
            
             int ret = CldTcpProvider.Instance.SendGetWindFieldViewParamMsg(Instance.WindFieldID);
+            if (CldTcpProvider.Instance.SearchRespInList((uint)ret))
+            {
+                Tcpchanel_Report(this, new ReportArgs { Message = CldTcpProvider.Instance.ResponseList[(uint)ret].ResponseList[0] as MessageBase });
+            }
         }
 
         public void StartRealTimer()
@@ -246,6 +250,14 @@ namespace Zaltetec.Monitoring.View.Provider
         #region 跟风场下的服务器建立连接，（该接口要支持云HOPE服务器登录）
         public bool Login_hopeView(short wfid)
         {
+            ConnectError err;
+            WindFieldID = wfid;
+            if (!tcpchanel.Open(out err, true))
+            {
+                return false;
+            }
+            StartRealTimer();
+            CldTcpProvider.Instance.StartHeartBeat();
             return true;
         }
 
@@ -608,7 +620,11 @@ namespace Zaltetec.Monitoring.View.Provider
 
         private void tcpchanel_StateChanged(object sender,ConnectionStatesArgs e)
         {
-            IsOpen = e.State == ConnectionState.Connected ? true : false;
+            IsOpen = e.State == ConnectionState.Open ? true : false;
+            if (StateChanged != null)
+            {
+                StateChanged(this, e);
+            }
         }
         public int UserLevel
         {
@@ -1643,9 +1659,12 @@ namespace Zaltetec.Monitoring.View.Provider
             return allfans;
         }
 
+        /// <summary>
+        /// 总览表的点位：每个工程参数一行，序号即风机Points中的序号
+        /// </summary>
         public ObservableCollection<PointModel> GetOverviewTablePoints()
         {
-            return null;
+            return new ObservableCollection<PointModel>(this.PointNameNoUnits.Select((name, i) => new PointModel { PointName = name, PointUnit = this.PointUnits[i] }));
         }
 
 

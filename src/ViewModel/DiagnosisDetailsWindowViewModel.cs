@@ -35,6 +35,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
             set
             {
                 intllgntDgnssFile = value;
+                DeviceName = value.FanName;
+                DgnssTime = value.Datetime;
             }
         }
         public String analysstr;

@@ -13,6 +13,7 @@ using Microsoft.Win32;
 using Zaltetec.Monitoring.Client;
 using System.Collections.ObjectModel;
 using System.IO;
+using Zaltetec.Monitoring.View.Util;
 
 namespace Zaltetec.Monitoring.View.ViewModel
 {
@@ -592,75 +593,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
                 // Runs on a thread-pool thread after the dialog has closed. It reads Alarms and
                 // the selected filters at that time, not at the time the user clicked save.
-                Func<bool> saveevents = () =>
-                {
-                    try
-                    {
-                        //创建 XDocument 的新实例
-                        XDocument doc = new XDocument(
-                             new XElement("params",
-                                new XAttribute("选择设备", SelectedFan.Name == "所有" ? "所有设备" : SelectedFan.Name),
-                                new XAttribute("事件类别", SelectedType == "所有" ? "所有事件" : SelectedType),
-                                new XAttribute("时间段", startDateTime.ToString("yyyy-MM-dd HH:mm:ss") + " 到 " + endDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
-                                new XAttribute("记录数", Alarms.Count),
-                                new XAttribute("查询状态", Is2000 == true ? "记录不完整，请缩小查询时段！" : "正常")
-                                 )
-                               );
-                        #region 写报告的正文
-                        string source_num = string.Empty;
-                        foreach (AlarmModel alarm in Alarms)
-                        {
-                            // Each source is written as a numeric device address: 1 for the grid
-                            // side, 2 for the machine side, 3 for the peripheral interface, and -1
-                            // for anything else. OnLoadEvent does not read this attribute back.
-                            switch (alarm.Source)
-                            {
-                                case "网侧":
-                                    source_num = "1";
-                                    break;
-                                case "机侧":
-                                    source_num = "2";
-                                    break;
-                                case "外围接口":
-                                    source_num = "3";
-                                    break;
-                                default:
-                                    source_num = "-1";
-                                    break;
-                            }
-                            XElement ele = new XElement("事件",
-                                new XAttribute("序号", alarm.Index),
-                                new XAttribute("设备名称", alarm.FanName),
-                                new XAttribute("类别", alarm.AlarmDesc),
-                                new XAttribute("事件名称", alarm.Detail),
-                                new XAttribute("开始时间", alarm.Datetime == null ? "" : alarm.Datetime),
-                                new XAttribute("结束时间", alarm.Enddatetime == null ? "" : alarm.Enddatetime),
-                                new XAttribute("事件代码", alarm.Code),
-                                new XAttribute("设备地址", source_num),
-                                new XAttribute("来源", alarm.Source),
-                                new XAttribute("是否可见", alarm.Displayable)
-                            );
-                            doc.Element("params").Add(ele);
-                        }
-                        #endregion
-
-                        MemoryStream stream = new MemoryStream();
-                        doc.Save(stream);
-                        byte[] bf;
-                        // The XML bytes are encrypted as a whole before writing. OnLoadEvent
-                        // reverses this with DecryptOldCfgFile.
-                        bf = EncryptUtil.EncryptOldCfg(stream.ToArray());
-                        File.WriteAllBytes(savefiledlg.FileName, bf);
-                        stream.Close();
-                        return true;
-                    }
-                    catch (Exception ex)
-                    {
-                        SingletonLogger.Instance.Fatal(ex.Message);
-                        SingletonLogger.Instance.Debug(ex.StackTrace);
-                        return false;
-                    }
-                };
+                Func<bool> saveevents = () => SaveEvents(savefiledlg.FileName);
                 // The chosen path is passed as AsyncState so that the completion handler can show
                 // where the file was written.
                 saveevents.BeginInvoke(SaveEventsComplete, savefiledlg.FileName);
@@ -673,6 +606,78 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 SingletonLogger.Instance.Fatal(ex.Message);
                 SingletonLogger.Instance.Debug(ex.StackTrace);
                 MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "保存记录失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            }
+        }
+        /// <summary>
+        /// 把显示的事件记录保存为加密文件
+        /// </summary>
+        public bool SaveEvents(string filename)
+        {
+            try
+            {
+                //创建 XDocument 的新实例
+                XDocument doc = new XDocument(
+                     new XElement("params",
+                        new XAttribute("选择设备", SelectedFan.Name == "所有" ? "所有设备" : SelectedFan.Name),
+                        new XAttribute("事件类别", SelectedType == "所有" ? "所有事件" : SelectedType),
+                        new XAttribute("时间段", startDateTime.ToString("yyyy-MM-dd HH:mm:ss") + " 到 " + endDateTime.ToString("yyyy-MM-dd HH:mm:ss")),
+                        new XAttribute("记录数", Alarms.Count),
+                        new XAttribute("查询状态", Is2000 == true ? "记录不完整，请缩小查询时段！" : "正常")
+                         )
+                       );
+                #region 写报告的正文
+                string source_num = string.Empty;
+                foreach (AlarmModel alarm in Alarms)
+                {
+                    // Each source is written as a numeric device address: 1 for the grid
+                    // side, 2 for the machine side, 3 for the peripheral interface, and -1
+                    // for anything else. OnLoadEvent does not read this attribute back.
+                    switch (alarm.Source)
+                    {
+                        case "网侧":
+                            source_num = "1";
+                            break;
+                        case "机侧":
+                            source_num = "2";
+                            break;
+                        case "外围接口":
+                            source_num = "3";
+                            break;
+                        default:
+                            source_num = "-1";
+                            break;
+                    }
+                    XElement ele = new XElement("事件",
+                        new XAttribute("序号", alarm.Index),
+                        new XAttribute("设备名称", alarm.FanName),
+                        new XAttribute("类别", alarm.AlarmDesc),
+                        new XAttribute("事件名称", alarm.Detail),
+                        new XAttribute("开始时间", alarm.Datetime == null ? "" : alarm.Datetime),
+                        new XAttribute("结束时间", alarm.Enddatetime == null ? "" : alarm.Enddatetime),
+                        new XAttribute("事件代码", alarm.Code),
+                        new XAttribute("设备地址", source_num),
+                        new XAttribute("来源", alarm.Source),
+                        new XAttribute("是否可见", alarm.Displayable)
+                    );
+                    doc.Element("params").Add(ele);
+                }
+                #endregion
+
+                MemoryStream stream = new MemoryStream();
+                doc.Save(stream);
+                byte[] bf;
+                // The XML bytes are encrypted as a whole before writing. OnLoadEvent
+                // reverses this with DecryptOldCfgFile.
+                bf = EncryptUtil.EncryptOldCfg(stream.ToArray());
+                File.WriteAllBytes(filename, bf);
+                stream.Close();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                SingletonLogger.Instance.Fatal(ex.Message);
+                SingletonLogger.Instance.Debug(ex.StackTrace);
+                return false;
             }
         }
         /// <summary>
@@ -719,95 +724,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 }
 
                 //异步装载文件
-                Func<bool> loadevents =
-                () =>
-                {
-                    #region 读取文件
-                    try
-                    {
-                        byte[] bf;
-                        // The file must contain encrypted XML in the layout written by
-                        // OnSaveToCsv. Any missing attribute throws, and the whole load then
-                        // fails.
-                        bf = EncryptUtil.DecryptOldCfgFile(openfiledlg.FileName);
-
-                        MemoryStream stream = new MemoryStream(bf);
-                        XDocument doc = XDocument.Load(stream);
-                        // These setters run on the worker thread and raise property-changed
-                        // notices from that thread.
-                        QueryDevice = doc.Element("params").Attribute("选择设备").Value;
-                        QueryEvents = doc.Element("params").Attribute("事件类别").Value;
-                        QueryTime = doc.Element("params").Attribute("时间段").Value;
-                        int num;
-                        // The saved record count and the query-status attribute must be present,
-                        // but they do not limit or flag the loaded list.
-                        if (!int.TryParse(doc.Element("params").Attribute("记录数").Value, out num))
-                        {
-                            return false;
-                        }
-                        if (doc.Element("params").Attribute("查询状态").Value == "记录不完整，请缩小查询时段！")
-                        {
-                        }
-                        List<AlarmModel> tempalarms = new List<AlarmModel>();
-                        var subtree = from ele in doc.Descendants("params").Descendants("事件") select ele;
-                        foreach (var item in subtree)
-                        {
-                            AlarmModel alarm = new AlarmModel();
-                            int index;
-                            // Any record with an unparseable index, code or visibility flag aborts
-                            // the whole load. Alarms and LoadFileName are left as they were
-                            // before.
-                            if (!int.TryParse(item.Attribute("序号").Value, out index))
-                            {
-                                return false;
-                            }
-                            alarm.Index = index;
-                            alarm.FanName = item.Attribute("设备名称").Value;
-                            alarm.AlarmDesc = item.Attribute("类别").Value;
-                            // The stored category may hold a detailed type text, so the coarse
-                            // type is recovered by substring match. A category matching none of
-                            // them leaves AlarmType unset.
-                            if (alarm.AlarmDesc.Contains("故障")) { alarm.AlarmType = "故障"; }
-                            else if (alarm.AlarmDesc.Contains("告警")) { alarm.AlarmType = "告警"; }
-                            else if (alarm.AlarmDesc.Contains("事件")) { alarm.AlarmType = "事件"; }
-                            alarm.Detail = item.Attribute("事件名称").Value;
-                            alarm.Datetime = item.Attribute("开始时间").Value;
-                            alarm.Enddatetime = item.Attribute("结束时间").Value;
-                            ushort code;
-                            if (!ushort.TryParse(item.Attribute("事件代码").Value, out code))
-                            {
-                                return false;
-                            }
-                            alarm.Code = code;
-                            alarm.Source = item.Attribute("来源").Value;
-                            bool display;
-                            if (!bool.TryParse(item.Attribute("是否可见").Value, out display))
-                            {
-                                return false;
-                            }
-                            alarm.Displayable = display;
-                            tempalarms.Add(alarm);
-                        }
-                        // Takes the text after the last backslash, for example "C:\\logs\\a.log"
-                        // gives "a.log". A non-empty name disables saving, so a loaded file cannot
-                        // be saved again.
-                        int index1 = openfiledlg.FileName.LastIndexOf('\\');
-                        string filename = openfiledlg.FileName.Substring(index1 + 1, openfiledlg.FileName.Length - index1 - 1);
-                        LoadFileName = filename;
-                        // The list is replaced only after every record has parsed, so a failed
-                        // load keeps the previous list.
-                        Alarms = tempalarms;
-                        stream.Close();
-                        return true;
-                    }
-                    catch (Exception ex)
-                    {
-                        SingletonLogger.Instance.Fatal(ex.Message);
-                        SingletonLogger.Instance.Debug(ex.StackTrace);
-                        return false;
-                    }
-                    #endregion
-                };
+                Func<bool> loadevents = () => LoadEvents(openfiledlg.FileName);
                 loadevents.BeginInvoke(LoadEventsComplete, null);
                 MainWindowViewModel.Instance.IsBusy = true;
             }
@@ -817,6 +734,97 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 SingletonLogger.Instance.Debug(ex.StackTrace);
                 MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "装载事件记录失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
+        }
+        /// <summary>
+        /// 装载加密的事件记录文件
+        /// </summary>
+        public bool LoadEvents(string file)
+        {
+            #region 读取文件
+            try
+            {
+                byte[] bf;
+                // The file must contain encrypted XML in the layout written by
+                // OnSaveToCsv. Any missing attribute throws, and the whole load then
+                // fails.
+                bf = EncryptUtil.DecryptOldCfgFile(file);
+
+                MemoryStream stream = new MemoryStream(bf);
+                XDocument doc = XDocument.Load(stream);
+                // These setters run on the worker thread and raise property-changed
+                // notices from that thread.
+                QueryDevice = doc.Element("params").Attribute("选择设备").Value;
+                QueryEvents = doc.Element("params").Attribute("事件类别").Value;
+                QueryTime = doc.Element("params").Attribute("时间段").Value;
+                int num;
+                // The saved record count and the query-status attribute must be present,
+                // but they do not limit or flag the loaded list.
+                if (!int.TryParse(doc.Element("params").Attribute("记录数").Value, out num))
+                {
+                    return false;
+                }
+                if (doc.Element("params").Attribute("查询状态").Value == "记录不完整，请缩小查询时段！")
+                {
+                }
+                List<AlarmModel> tempalarms = new List<AlarmModel>();
+                var subtree = from ele in doc.Descendants("params").Descendants("事件") select ele;
+                foreach (var item in subtree)
+                {
+                    AlarmModel alarm = new AlarmModel();
+                    int index;
+                    // Any record with an unparseable index, code or visibility flag aborts
+                    // the whole load. Alarms and LoadFileName are left as they were
+                    // before.
+                    if (!int.TryParse(item.Attribute("序号").Value, out index))
+                    {
+                        return false;
+                    }
+                    alarm.Index = index;
+                    alarm.FanName = item.Attribute("设备名称").Value;
+                    alarm.AlarmDesc = item.Attribute("类别").Value;
+                    // The stored category may hold a detailed type text, so the coarse
+                    // type is recovered by substring match. A category matching none of
+                    // them leaves AlarmType unset.
+                    if (alarm.AlarmDesc.Contains("故障")) { alarm.AlarmType = "故障"; }
+                    else if (alarm.AlarmDesc.Contains("告警")) { alarm.AlarmType = "告警"; }
+                    else if (alarm.AlarmDesc.Contains("事件")) { alarm.AlarmType = "事件"; }
+                    alarm.Detail = item.Attribute("事件名称").Value;
+                    alarm.Datetime = item.Attribute("开始时间").Value;
+                    alarm.Enddatetime = item.Attribute("结束时间").Value;
+                    ushort code;
+                    if (!ushort.TryParse(item.Attribute("事件代码").Value, out code))
+                    {
+                        return false;
+                    }
+                    alarm.Code = code;
+                    alarm.Source = item.Attribute("来源").Value;
+                    bool display;
+                    if (!bool.TryParse(item.Attribute("是否可见").Value, out display))
+                    {
+                        return false;
+                    }
+                    alarm.Displayable = display;
+                    tempalarms.Add(alarm);
+                }
+                // Takes the text after the last backslash, for example "C:\\logs\\a.log"
+                // gives "a.log". A non-empty name disables saving, so a loaded file cannot
+                // be saved again.
+                int index1 = file.LastIndexOf('\\');
+                string filename = file.Substring(index1 + 1, file.Length - index1 - 1);
+                LoadFileName = filename;
+                // The list is replaced only after every record has parsed, so a failed
+                // load keeps the previous list.
+                Alarms = tempalarms;
+                stream.Close();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                SingletonLogger.Instance.Fatal(ex.Message);
+                SingletonLogger.Instance.Debug(ex.StackTrace);
+                return false;
+            }
+            #endregion
         }
         /// <summary>
         /// 装载事件记录完成
@@ -962,7 +970,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ar = (System.Runtime.Remoting.Messaging.AsyncResult)itfAR;
             f = (Func<uint, bool>)ar.AsyncDelegate;
             bool result = f.EndInvoke(itfAR);
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(() =>
             {
                 if (result)
                 {
@@ -973,7 +981,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         {
                             if ((resp as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == (int)SndRspMsgResult.CMD_HANDEL_FAIL)
                             {
-                                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "获取事件记录失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                UIHelper.ShowTips("获取事件记录失败！");
                                 Alarms = new List<AlarmModel>();
                                 IsBusy = false;
                                 return;
@@ -1153,8 +1161,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 // IsBusy is cleared and the command state is re-queried, so that QuerryCmd, whose
                 // CanQuery depends on IsBusy, becomes enabled again.
                 IsBusy = false;
-                CommandManager.InvalidateRequerySuggested();
-            }));
+                UIHelper.InvalidateRequerySuggested();
+            });
         }
         /// <summary>
         /// 查询命令
@@ -1205,7 +1213,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     string endtime = DateTimeStr.Substring(index + 2, DateTimeStr.Length - index - 2);
                     if (!DateTime.TryParse(starttime, out startDateTime))
                     {
-                        MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "时间格式不正确", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        UIHelper.ShowTips("时间格式不正确");
                         return;
                     }
                     // "当前时间" is accepted as an open end and resolves to the moment the query is
@@ -1216,7 +1224,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     }
                     else if (!DateTime.TryParse(endtime, out endDateTime))
                     {
-                        MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "时间格式不正确", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        UIHelper.ShowTips("时间格式不正确");
                         return;
                     }
                     break;
@@ -1242,7 +1250,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 QueryDevice = tempdevice;
                 QueryEvents = tempqueryevents;
                 QueryTime = tempquerytime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "开始时间必须早于结束时间！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("开始时间必须早于结束时间！");
                 return;
             }
 
@@ -1284,7 +1292,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ar = (System.Runtime.Remoting.Messaging.AsyncResult)itfAR;
             f = (Func<uint, bool>)ar.AsyncDelegate;
             bool result = f.EndInvoke(itfAR);
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(() =>
             {
                 if (result)
                 {
@@ -1295,7 +1303,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         {
                             if ((resp as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == (int)SndRspMsgResult.CMD_HANDEL_FAIL)
                             {
-                                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "获取事件记录失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                UIHelper.ShowTips("获取事件记录失败！");
                                 Alarms = new List<AlarmModel>();
                                 IsBusy = false;
                                 return;
@@ -1437,8 +1445,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     Alarms = new List<AlarmModel>();
                 }
                 IsBusy = false;
-                CommandManager.InvalidateRequerySuggested();
-            }));
+                UIHelper.InvalidateRequerySuggested();
+            });
         }
         /// <summary>
         /// 智能诊断文件信息

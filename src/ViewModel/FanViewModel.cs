@@ -43,6 +43,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
             EditCommandModel = new EditCommand(this);
             DeleteCommandModel = new DeleteCommand(this);
             AddPicCommandModel = new AddPicCommand(this);
+            OverviewTable = new OverviewTableModel();
+            OverviewTable.SelectIndexChanged += overviewTableModel_SelectIndexChanged;
 
             this.timer.Elapsed += Timer_Elapsed;
         }
@@ -250,6 +252,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 return this.points;
             }
         }
+
+        /// <summary>
+        /// 总览表：选中的点位显示在各风机的进度条上
+        /// </summary>
+        public OverviewTableModel OverviewTable { get; private set; }
 
         public StatisticModel Statistic
         {
@@ -836,7 +843,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             short sFanID = info.Fanid;
 
             //发送报文至服务器
-            uint itfIdx = (uint)CldTcpProvider.Instance.SendGetDiagnosisDataMsg(sWindFieldID, sFanID, (ushort)0, -1, -1);
+            uint itfIdx = (uint)CldTcpProvider.Instance.SendGetDiagnosisDataMsg(sWindFieldID, sFanID, 0, -1, -1);
 
             Func<uint, bool> getWinIDAsync = msgidx => CldTcpProvider.Instance.SearchRespInList(msgidx);
 
@@ -1088,6 +1095,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
             public override void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
             {
+                e.CanExecute = true;
                 e.Handled = true;
             }
 

@@ -639,6 +639,25 @@ namespace Zaltetec.Monitoring.View.ViewModel
             }
         }
 
+        /// <summary>
+        /// 打开文件或文件目录
+        /// </summary>
+        private ICommand openCmd;
+        /// <summary>
+        /// 打开文件或文件目录
+        /// </summary>
+        public ICommand OpenCmd
+        {
+            get
+            {
+                if (openCmd == null)
+                {
+                    openCmd = new RelayCommand(OnOpen);
+                }
+                return openCmd;
+            }
+        }
+
         #endregion
 
         #region 命令绑定函数
@@ -793,8 +812,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
             var searchList = (Func<uint, bool>)ar.AsyncDelegate;
             bool files = searchList.EndInvoke(itfAR);
             // 根据查询结果更新界面,需要在UI线程里执行
-            Application.Current.Dispatcher.BeginInvoke(
-                new Action(() =>
+            UIHelper.BeginInvoke(
+                () =>
                 {
                     // False means no reply was found for the msgId, which is reported as a
                     // communication failure rather than a query failure.
@@ -808,10 +827,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                                 // busy reset and the requery at the end, so those are done here.
                                 if ((response as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
                                 {
-                                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow,
-                                        "获取录波文件失败！",
-                                        "提示",
-                                        MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                    UIHelper.ShowTips("获取录波文件失败！");
                                     FileNum = 0;
                                     IsBusy = false;
                                     return;
@@ -894,8 +910,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         FileNum = 0;
                     }
                     IsBusy = false;
-                    CommandManager.InvalidateRequerySuggested();
-                }));
+                    UIHelper.InvalidateRequerySuggested();
+                });
         }
 
         /// <summary>
@@ -952,9 +968,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
                     if (!DateTime.TryParse(startDateString, out startDateTime))
                     {
-                        MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow,
-                            "时间格式不正确！", "提示",
-                            MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        UIHelper.ShowTips("时间格式不正确！");
                         return;
                     }
                     // "当前时间" as the end text means now, evaluated at the moment of querying.
@@ -966,10 +980,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     {
                         if (!DateTime.TryParse(endDateString, out endDateTime))
                         {
-                            MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow,
-                                "时间格式不正确！",
-                                "提示", MessageBoxButton.OK,
-                                MessageBoxImage.Exclamation);
+                            UIHelper.ShowTips("时间格式不正确！");
                             return;
                         }
                     }
@@ -1000,10 +1011,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 QueryDevice = tempQueryDevice;
                 QueryEvents = tempQueryEvents;
                 QueryTime = tempQueryTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow,
-                    "开始时间必须早于结束时间！",
-                    "提示",
-                    MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("开始时间必须早于结束时间！");
                 return;
             }
 
@@ -1058,8 +1066,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
             var searchList = (Func<uint, bool>)ar.AsyncDelegate;
             bool files = searchList.EndInvoke(itfAR);
             // 根据查询结果更新界面,需要在UI线程里执行
-            Application.Current.Dispatcher.BeginInvoke(
-                new Action(() =>
+            UIHelper.BeginInvoke(
+                () =>
                 {
                     if (files)
                     {
@@ -1069,10 +1077,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                             {
                                 if ((response as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
                                 {
-                                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow,
-                                        "获取录波文件失败！",
-                                        "提示",
-                                        MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                    UIHelper.ShowTips("获取录波文件失败！");
                                     FileNum = 0;
                                     IsBusy = false;
                                     return;
@@ -1123,8 +1128,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         FileNum = 0;
                     }
                     IsBusy = false;
-                    CommandManager.InvalidateRequerySuggested();
-                }));
+                    UIHelper.InvalidateRequerySuggested();
+                });
         }
 
         /// <summary>
@@ -1139,7 +1144,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 return;
             }
-            if (String.IsNullOrWhiteSpace(SelectedFile.FileName) || !File.Exists(SelectedFile.FileName))
+            if (String.IsNullOrWhiteSpace(SelectedFile.FileName) || !File.Exists(SelectedFile.DataFileName))
             {
                 Info = "正在下载文件...";
 
@@ -1252,7 +1257,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     if ((data as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
                     {
-                        FileNum = 0;
+                        FileFailReason = "文件下载失败";
+                        FileComFail = true;
                         IsBusy = false;
                         return;
                     }
@@ -1291,17 +1297,13 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         }
                         else
                         {
-                            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件下载失败！", "提示",
-                                    MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                            }));
+                            UIHelper.BeginInvoke(() => UIHelper.ShowTips("文件下载失败！"));
                         }
-                        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                        UIHelper.BeginInvoke(() =>
                                 {
                                     FileComFail = false;
                                     IsBusy = false;
-                                }));
+                                });
                         
                     }
                 }   

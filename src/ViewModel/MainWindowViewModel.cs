@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using System.Text;
 using Zaltetec.Monitoring.Utility.ViewModel;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Model;
@@ -67,7 +69,15 @@ namespace Zaltetec.Monitoring.View.ViewModel
             }
         }
 
-        public PromptChrome Chrome = null;
+        /// <summary>
+        /// WPF类型的成员按object保存：测试在没有WPF程序集的Mono下运行，WPF类型的字段会使本类无法加载
+        /// </summary>
+        private object chrome = null;
+        public PromptChrome Chrome
+        {
+            get { return chrome as PromptChrome; }
+            set { chrome = value; }
+        }
 
         private bool hasPrivilege = true;
         public bool HasPrivilege
@@ -312,10 +322,10 @@ namespace Zaltetec.Monitoring.View.ViewModel
             }
         }
 
-        private ImageSource serverStatusImage;
+        private object serverStatusImage;
         public ImageSource ServerStatusImage
         {
-            get { return serverStatusImage; }
+            get { return serverStatusImage as ImageSource; }
             set
             {
                 serverStatusImage = value;
@@ -326,12 +336,62 @@ namespace Zaltetec.Monitoring.View.ViewModel
         public string ServerIP
         {
             get { return TcpProvider.Instance.ServerIp; }
-            // Only changes the in-memory setting; the getter still reads the provider's current
-            // server IP, so reading back may not return the value just set.
-            set { ConfigurationManager.AppSettings["ServerIP"] = value; }
+            // Saved to the program's ServerIP setting, which the next login connects to; the getter
+            // reads the server of the current login, so reading back may not return the value just set.
+            set { Util.ConfigMgr.SetAppSetting("ServerIP", value); }
         }
 
         System.Drawing.Brush statusColor;
+
+        /// <summary>
+        /// 锁屏解锁和修改密码时的判断：按系统默认编码与登录时保存的CurrentPassword逐字节比较；
+        /// 没有保存密码时任何输入都不符
+        /// </summary>
+        public bool IsCurrentPassword(string password)
+        {
+            byte[] pswd = Encoding.Default.GetBytes(password);
+            return CurrentPassword != null && pswd.SequenceEqual(CurrentPassword);
+        }
+
+        /// <summary>
+        /// 修改当前用户的密码：原密码须正确，新密码不能为空且两次输入一致；服务器确认后新密码成为当前密码。
+        /// 返回失败的提示，成功时返回null。等待服务器应答时会阻塞调用线程
+        /// </summary>
+        public string ChangePassword(string oldpswd, string newpswd, string conpswd)
+        {
+            if (!IsCurrentPassword(oldpswd))
+            {
+                return "原密码输入错误！";
+            }
+            if (string.IsNullOrEmpty(newpswd))
+            {
+                return "新密码不能为空！";
+            }
+            if (newpswd != conpswd)
+            {
+                return "两次输入的新密码不一致！";
+            }
+
+            UserModel user = new UserModel();
+            user.Username = CldTcpProvider.Instance.UserName;
+            user.Password = newpswd;
+            uint msgidx = (uint)CldTcpProvider.Instance.SendSetUserInfoMsg(user);
+            if (!CldTcpProvider.Instance.SearchRespInList(msgidx))
+            {
+                return "服务器无响应，修改密码失败！";
+            }
+            foreach (var baseData in CldTcpProvider.Instance.ResponseList[msgidx].ResponseList)
+            {
+                ST_HWNTP_NEW_NOTICE_MSG notice = baseData as ST_HWNTP_NEW_NOTICE_MSG;
+                if (notice != null && notice.nNoticeType == 1)
+                {
+                    string reason;
+                    return CldTcpProvider.Instance.ErrorDic.TryGetValue(notice.lNoticeReason, out reason) ? reason : "设置新密码失败";
+                }
+            }
+            CurrentPassword = Encoding.Default.GetBytes(newpswd);
+            return null;
+        }
 
         // 整个应用程序单例对象：只需要创建一次
         public static readonly MainWindowViewModel Instance = new MainWindowViewModel();

@@ -19,9 +19,12 @@ namespace Zaltetec.Monitoring.View.ViewModel
     {
 
 
-        Chart charPlantGeneratCapacity;
-        Chart charPlantPower;
-        Chart charAdapterPower;
+        /// <summary>
+        /// 图表的数据序列：只持有Series，不持有图表控件
+        /// </summary>
+        ObservableCollection<DataSeries> charPlantGeneratCapacity;
+        ObservableCollection<DataSeries> charPlantPower;
+        ObservableCollection<DataSeries> charAdapterPower;
 
         System.Windows.Threading.Dispatcher dispatcher;
         System.Timers.Timer _timer;
@@ -146,29 +149,29 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
         public void BuildChartPlantGeneratCapacity(Chart chart)
         {
-            charPlantGeneratCapacity = chart;
-            this.charPlantGeneratCapacity.Series.Clear();
+            charPlantGeneratCapacity = chart.Series;
+            this.charPlantGeneratCapacity.Clear();
             BuildDefaultPointsPlantGeneratCapacity();
         }
 
         public void BuildChartPlantPower(Chart chart)
         {
-            charPlantPower = chart;
-            this.charPlantPower.Series.Clear();
+            charPlantPower = chart.Series;
+            this.charPlantPower.Clear();
             // After Clear this is always true, so exactly one line series is created.
-            if (charPlantPower.Series.Count == 0)
+            if (charPlantPower.Count == 0)
             {
-                charPlantPower.Series.Add(BuildPowerDataSeries());
+                charPlantPower.Add(BuildPowerDataSeries());
             }
         }
 
         public void BuildChartAdapterPower(Chart chart)
         {
-            charAdapterPower = chart;
-            this.charAdapterPower.Series.Clear();
-            if (charAdapterPower.Series.Count == 0)
+            charAdapterPower = chart.Series;
+            this.charAdapterPower.Clear();
+            if (charAdapterPower.Count == 0)
             {
-                charAdapterPower.Series.Add(BuildPowerDataSeries());
+                charAdapterPower.Add(BuildPowerDataSeries());
             }
         }
 
@@ -277,7 +280,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
         private void BuildDefaultPointsPlantGeneratCapacity()
         {
-            this.charPlantGeneratCapacity.Series.Clear();
+            this.charPlantGeneratCapacity.Clear();
             //电场发电功率柱状数据初始化
             for (int i = 0; i < 3; i++)
             {
@@ -303,7 +306,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     ds.Color = System.Windows.Media.Brushes.Blue;  //#0000FF 超发
                     ds.LegendText = "超发";
                 }
-                this.charPlantGeneratCapacity.Series.Add(ds);
+                this.charPlantGeneratCapacity.Add(ds);
             }
         }
 
@@ -496,13 +499,13 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 for (int j = 0; j < 3; j++)
                 {
-                    charPlantGeneratCapacity.Series[j].DataPoints.Clear();
+                    charPlantGeneratCapacity[j].DataPoints.Clear();
                     DataPoint _temp1 = null;
                     foreach (DataPoint d1 in stdpc[j])
                     {
                         _temp1 = new DataPoint();
                         _temp1.YValue = d1.YValue;
-                        charPlantGeneratCapacity.Series[j].DataPoints.Add(_temp1);
+                        charPlantGeneratCapacity[j].DataPoints.Add(_temp1);
                     }
                 }
             }));
@@ -517,53 +520,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 return;
             }
 
+            // Fan id 0 requests the whole plant's curve.
+            List<int> res = GetActivePowerCurve(0);
             DataPointCollection dpc = new DataPointCollection();
             dpc.Clear();
             double dvalue = double.NaN;
-            List<int> res = new List<int>();
-            if (TcpProvider.Instance.IsOpen)
-            {
-                // Fan id 0 requests the whole plant's curve. The reply is looked up by the serial
-                // number returned for this request.
-                int reqSerialNum = CldTcpProvider.Instance.SendGetActivePowerCurveMsg(TcpProvider.Instance.WindFieldID, 0);
-                bool res1 = CldTcpProvider.Instance.SearchRespInList((UInt32)reqSerialNum);
-                // With no reply, or a notice of type 1, the method returns before drawing. The
-                // chart keeps its previous curve, and the zero-filled list is discarded.
-                if (!res1)
-                {
-                    res = new List<int>();
-                    for (int j = 0; j <= (SECTION_COUNT - 1); j++)
-                    {
-                        res.Add(0);
-                    }
-                    return;
-                }
-                else
-                {
-                    foreach (IResponse item in CldTcpProvider.Instance.ResponseList[(UInt32)reqSerialNum].ResponseList)
-                    {
-                        if (item is ST_HWNTP_NEW_NOTICE_MSG)
-                        {
-                            if ((item as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
-                            {
-                                res = new List<int>();
-                                for (int j = 0; j <= (SECTION_COUNT - 1); j++)
-                                {
-                                    res.Add(0);
-                                }
-                                return;
-                            }
-                        }
-                        else
-                        {
-                            if (item is HWNTP_GET_ACTIVEPOWER_CURVE_RESPONSE)
-                            {
-                                res = (item as HWNTP_GET_ACTIVEPOWER_CURVE_RESPONSE).alDataBuff.ToList();
-                            }
-                        }
-                    }
-                }
-            }
             if (res == null) { return; }
 
 
@@ -588,14 +549,14 @@ namespace Zaltetec.Monitoring.View.ViewModel
             }
             dispatcher.BeginInvoke(new System.Action(() =>
             {
-                this.charPlantPower.Series[0].DataPoints.Clear();
+                this.charPlantPower[0].DataPoints.Clear();
                 DataPoint _temp1 = null;
                 foreach (DataPoint d1 in dpc)
                 {
                     _temp1 = new DataPoint();
                     _temp1.AxisXLabel = d1.AxisXLabel;
                     _temp1.YValue = d1.YValue;
-                    this.charPlantPower.Series[0].DataPoints.Add(_temp1);
+                    this.charPlantPower[0].DataPoints.Add(_temp1);
                 }
             }));
         }
@@ -608,52 +569,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 return;
             }
 
+            // ActiveAdapter must not be null here, or the call throws before any request is sent.
+            List<int> res = GetActivePowerCurve(ActiveAdapter.Fanid);
             DataPointCollection dpc2 = new DataPointCollection();
             dpc2.Clear();
             double dvalue = double.NaN;
-            List<int> res = new List<int>();
-            if (TcpProvider.Instance.IsOpen)
-            {
-                // This is the same request as the plant curve, but for the selected turbine.
-                // ActiveAdapter must not be null here, or the call throws before any request is
-                // sent.
-                int reqSerialNum = CldTcpProvider.Instance.SendGetActivePowerCurveMsg(TcpProvider.Instance.WindFieldID, ActiveAdapter.Fanid);
-                bool res1 = CldTcpProvider.Instance.SearchRespInList((UInt32)reqSerialNum);
-                if (!res1)
-                {
-                    res = new List<int>();
-                    for (int j = 0; j <= (SECTION_COUNT - 1); j++)
-                    {
-                        res.Add(0);
-                    }
-                    return;
-                }
-                else
-                {
-                    foreach (IResponse item in CldTcpProvider.Instance.ResponseList[(UInt32)reqSerialNum].ResponseList)
-                    {
-                        if (item is ST_HWNTP_NEW_NOTICE_MSG)
-                        {
-                            if ((item as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
-                            {
-                                res = new List<int>();
-                                for (int j = 0; j <= (SECTION_COUNT - 1); j++)
-                                {
-                                    res.Add(0);
-                                }
-                                return;
-                            }
-                        }
-                        else
-                        {
-                            if (item is HWNTP_GET_ACTIVEPOWER_CURVE_RESPONSE)
-                            {
-                                res = (item as HWNTP_GET_ACTIVEPOWER_CURVE_RESPONSE).alDataBuff.ToList();
-                            }
-                        }
-                    }
-                }
-            }
             if (res == null) { return; }
 
             DateTime now = DateTime.Now;
@@ -671,18 +591,52 @@ namespace Zaltetec.Monitoring.View.ViewModel
             }
             dispatcher.BeginInvoke(new System.Action(() =>
             {
-                this.charAdapterPower.Series[0].DataPoints.Clear();
+                this.charAdapterPower[0].DataPoints.Clear();
                 DataPoint _temp1 = null;
                 foreach (DataPoint d1 in dpc2)
                 {
                     _temp1 = new DataPoint();
                     _temp1.AxisXLabel = d1.AxisXLabel;
                     _temp1.YValue = d1.YValue;
-                    this.charAdapterPower.Series[0].DataPoints.Add(_temp1);
+                    this.charAdapterPower[0].DataPoints.Add(_temp1);
                 }
             }));
         }
 
+        /// <summary>
+        /// 请求当日有功功率曲线(404)，每10分钟一个值
+        /// </summary>
+        /// <param name="convid">设备号，0为全场</param>
+        /// <returns>无应答或通知类型1时为null，图表保留原曲线</returns>
+        public List<int> GetActivePowerCurve(short convid)
+        {
+            List<int> res = new List<int>();
+            // The reply is looked up by the serial number returned for this request.
+            int reqSerialNum = CldTcpProvider.Instance.SendGetActivePowerCurveMsg(TcpProvider.Instance.WindFieldID, convid);
+            bool res1 = CldTcpProvider.Instance.SearchRespInList((UInt32)reqSerialNum);
+            if (!res1)
+            {
+                return null;
+            }
+            foreach (IResponse item in CldTcpProvider.Instance.ResponseList[(UInt32)reqSerialNum].ResponseList)
+            {
+                if (item is ST_HWNTP_NEW_NOTICE_MSG)
+                {
+                    if ((item as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
+                    {
+                        return null;
+                    }
+                }
+                else
+                {
+                    if (item is HWNTP_GET_ACTIVEPOWER_CURVE_RESPONSE)
+                    {
+                        res = (item as HWNTP_GET_ACTIVEPOWER_CURVE_RESPONSE).alDataBuff.ToList();
+                    }
+                }
+            }
+            return res;
+        }
 
         //报警
         /// <summary>

@@ -1046,7 +1046,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             // msgIndex is passed as the async state so QueryComplete can find the matching reply.
             // IsBusy is set only after the send, so an early return above never leaves the screen
             // busy.
-            uint msgIndex = CldTcpProvider.Instance.SendGetChartHistory(startDateTime, endDateTime, TimeGear, HistoryPointlist, TcpProvider.Instance.WindFieldID, LimitNum);
+            uint msgIndex = (uint)CldTcpProvider.Instance.SendGetChartHistory(startDateTime, endDateTime, TimeGear, HistoryPointlist, TcpProvider.Instance.WindFieldID, LimitNum);
             Func<uint, bool> asyncTask = msgidx => CldTcpProvider.Instance.SearchRespInList(msgidx);
             asyncTask.BeginInvoke(msgIndex, new AsyncCallback(QueryComplete), msgIndex);
             IsBusy = true;

@@ -172,9 +172,28 @@ namespace Zaltetec.Monitoring.View.Views
             }
 
         }
+        /// <summary>
+        /// 添加图片：选中的图片作为地图背景，并保存为Images\Image
+        /// </summary>
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
+            Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+            dlg.Filter = "图像文件|*.jpg;*.jpeg;*.png";
+            if (dlg.ShowDialog() != true)
+            {
+                return;
+            }
 
+            try
+            {
+                byte[] bytes = System.IO.File.ReadAllBytes(dlg.FileName);
+                map.Background = new ImageBrush(BitmapFrame.Create(new System.IO.MemoryStream(bytes)));
+                System.IO.File.WriteAllBytes(string.Format(@"{0}\Images\Image", System.Windows.Forms.Application.StartupPath), bytes);
+            }
+            catch (Exception ex)
+            {
+                Log.SingletonLogger.Instance.Error(ex.Message);
+            }
         }
         /// <summary>
         /// 添加新的图片

@@ -56,8 +56,20 @@ namespace Zaltetec.Monitoring.View.Views
         #endregion
 
 
+        /// <summary>
+        /// 第一次加载时读取配置；显示期间定时重新读取
+        /// </summary>
         private void UserControl_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (!cfgLoaded)
+            {
+                (this.DataContext as FansDetailCfgViewModel).LoadProverFantype();
+                cfgRefreshTimer = new DispatcherTimer();
+                cfgRefreshTimer.Interval = TimeSpan.FromSeconds(30);
+                cfgRefreshTimer.Tick += timer_Tick;
+                cfgLoaded = true;
+            }
+            cfgRefreshTimer.Start();
         }
 
 
@@ -176,6 +188,10 @@ namespace Zaltetec.Monitoring.View.Views
 
                 try
                 {
+                    uint msgidx = (uint)vm.SendWFName();
+                    Func<uint, bool> d = new Func<uint, bool>(CldTcpProvider.Instance.SearchRespInList);
+                    vm.IsBusy = true;
+                    d.BeginInvoke(msgidx, new AsyncCallback(EditWFComplete), msgidx);
                 }
                 catch (Exception ex)
                 {
@@ -249,6 +265,10 @@ namespace Zaltetec.Monitoring.View.Views
                     settype = 2;
                     try
                     {
+                        uint msgidx = (uint)vm.SendWFName();
+                        Func<uint, bool> d = new Func<uint, bool>(CldTcpProvider.Instance.SearchRespInList);
+                        vm.IsBusy = true;
+                        d.BeginInvoke(msgidx, new AsyncCallback(EditWFComplete), msgidx);
                     }
                     catch (Exception ex)
                     {
@@ -592,6 +612,7 @@ namespace Zaltetec.Monitoring.View.Views
         /// <param name="e"></param>
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            cfgRefreshTimer.Stop();
         }
 
         //缺陷单1787,解决后，选中或取消风机，设置一次，执行重置一次

@@ -5,6 +5,8 @@ using Zaltetec.Monitoring.View.Provider;
 using Zaltetec.Monitoring.View.ViewModel;
 using Zaltetec.Monitoring.View.Model;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows.Data;
 
 namespace Zaltetec.Monitoring.View.Views
 {
@@ -22,6 +24,28 @@ namespace Zaltetec.Monitoring.View.Views
         {
             InitializeComponent();
             this.DataContext = FaultStatisticViewModel.Instance;
+            FaultStatisticViewModel.Instance.PropertyChanged += ViewModel_PropertyChanged;
+        }
+
+        /// <summary>
+        /// 设备列变化时(通知可能来自后台线程)在界面线程重建表格的列：故障名称、每台设备的故障次数、总计
+        /// </summary>
+        private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != "Fans")
+            {
+                return;
+            }
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                FtStatstcGrid.Columns.Clear();
+                FtStatstcGrid.Columns.Add(new DataGridTextColumn { Header = "故障名称", Binding = new Binding("FaultName") });
+                foreach (FanModel fan in (this.DataContext as FaultStatisticViewModel).Fans)
+                {
+                    FtStatstcGrid.Columns.Add(new DataGridTextColumn { Header = fan.Name, Binding = new Binding(string.Format("FaultNum[{0}]", fan.Fanid)) });
+                }
+                FtStatstcGrid.Columns.Add(new DataGridTextColumn { Header = "总计", Binding = new Binding("Sum") });
+            }));
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
@@ -197,10 +221,19 @@ namespace Zaltetec.Monitoring.View.Views
             {
                 (this.DataContext as FaultStatisticViewModel).IsLoadBtnEnable = true;
             }
+            DisplayDataCbx_SelectionChanged(sender, e);
         }
 
+        /// <summary>
+        /// 表格方式只显示表格，图形方式按显示数据显示全部、内部或外部故障的图形
+        /// </summary>
         private void DisplayDataCbx_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            bool graph = DisplayModeCbx.SelectedItem == GraphMode;
+            Table.Visibility = graph ? Visibility.Collapsed : Visibility.Visible;
+            GraphAll.Visibility = graph && DisplayDataCbx.SelectedItem == AllFlt ? Visibility.Visible : Visibility.Collapsed;
+            GraphInt.Visibility = graph && DisplayDataCbx.SelectedItem == IntFlt ? Visibility.Visible : Visibility.Collapsed;
+            GraphExt.Visibility = graph && DisplayDataCbx.SelectedItem == ExtFlt ? Visibility.Visible : Visibility.Collapsed;
         }
 
         private void DevCbx_SelectionChanged(object sender, SelectionChangedEventArgs e)

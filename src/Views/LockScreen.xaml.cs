@@ -62,12 +62,9 @@ namespace Zaltetec.Monitoring.View.Views
 
         private void Screen_Unlock(object sender, RoutedEventArgs e)
         {
-            // Encoded with the system default code page; it must match the encoding used to
-            // produce CurrentPassword, or no password will unlock.
-            byte[] pswd = System.Text.Encoding.Default.GetBytes(this.PswdInput.Password);
-
-            // With no stored password, the screen cannot be unlocked by password at all.
-            if (MainWindowViewModel.Instance.CurrentPassword == null || !pswd.SequenceEqual(MainWindowViewModel.Instance.CurrentPassword))
+            // Compared with the login password in MainWindowViewModel.IsCurrentPassword; with no
+            // stored password, the screen cannot be unlocked by password at all.
+            if (!MainWindowViewModel.Instance.IsCurrentPassword(this.PswdInput.Password))
             {
                 MainWindowViewModel.ShowMessageBox(this, "密码输入错误！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
                 PswdInput.Clear();

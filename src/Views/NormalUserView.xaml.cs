@@ -134,6 +134,24 @@ namespace Zaltetec.Monitoring.View.Views
             this.DialogResult = false;
         }
 
+        /// <summary>
+        /// 修改密码：检查和发送在MainWindowViewModel.ChangePassword中完成，等待应答时不阻塞界面
+        /// </summary>
+        private async void btnOK_Click(object sender, RoutedEventArgs e)
+        {
+            string oldpassword = oldpswd.Password, newpassword = newpswd.Password, conpassword = conpswd.Password;
+            btnOK.IsEnabled = false;
+            string tips = await System.Threading.Tasks.Task.Run(() => MainWindowViewModel.Instance.ChangePassword(oldpassword, newpassword, conpassword));
+            btnOK.IsEnabled = true;
+            if (tips != null)
+            {
+                MainWindowViewModel.ShowMessageBox(this, tips, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            MainWindowViewModel.ShowMessageBox(this, "密码修改成功！", "提示", MessageBoxButton.OK, MessageBoxImage.Information);
+            this.DialogResult = true;
+        }
+
 
     }
 }

@@ -29,9 +29,19 @@ namespace Zaltetec.Monitoring.View.Views
             
         }
 
+        /// <summary>
+        /// 列表名不合法时提示并选中该行，否则关闭并返回true
+        /// </summary>
         private void ParaList_Modify(object sender, RoutedEventArgs e)
         {
-
+            ParaListModifyViewModel vm = this.DataContext as ParaListModifyViewModel;
+            if (vm.IsInputILegal())
+            {
+                MainWindowViewModel.ShowMessageBox(this, vm.ILegalMsg, "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                this.ParaListGrid.SelectedIndex = vm.ILegalLine;
+                return;
+            }
+            this.DialogResult = true;
         }
 
         /// <summary>

@@ -307,8 +307,20 @@ namespace Zaltetec.Monitoring.View.Views
             
         }
 
+        /// <summary>
+        /// 完成：配置有修改时把各列表和列表名写入配置，并以当前状态为新的比较基准
+        /// </summary>
         private void ParamCfg_Finish(object sender, RoutedEventArgs e)
         {
+            ParamCfgViewModel vm = this.DataContext as ParamCfgViewModel;
+            if (!IsCfgChanged(vm.ParamCfgOption))
+            {
+                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "当前配置没有修改！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                return;
+            }
+            vm.SaveCfg(this.ParaCfgGrid.ColumnFromDisplayIndex(3).Header as string, this.ParaCfgGrid.ColumnFromDisplayIndex(4).Header as string, this.ParaCfgGrid.ColumnFromDisplayIndex(5).Header as string);
+            SaveCfg2Container(vm.ParamCfgOption);
+            MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "参数配置保存成功！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         /// <summary>
@@ -329,7 +341,19 @@ namespace Zaltetec.Monitoring.View.Views
         {
             ParaListModifyView win = new ParaListModifyView();
             win.Owner = (Application.Current as App).MainWindow;
-            win.ShowDialog();
+            // 对话框编辑三个列表的列标题，完成时才写入配置
+            ObservableCollection<ParaListModifyData> names = (win.DataContext as ParaListModifyViewModel).ParaModifyData;
+            for (int i = 0; i < names.Count; i++)
+            {
+                names[i].ParagroupName = this.ParaCfgGrid.ColumnFromDisplayIndex(i + 3).Header as string;
+            }
+            if (win.ShowDialog() == true)
+            {
+                for (int i = 0; i < names.Count; i++)
+                {
+                    this.ParaCfgGrid.ColumnFromDisplayIndex(i + 3).Header = names[i].ParagroupName;
+                }
+            }
            
         }
 

@@ -27,7 +27,7 @@ namespace Zaltetec.Monitoring.View.Views
         bool isDgnssTip = false;
         /// <summary>
         /// isOneButton shows only Btn_One, otherwise the now/later pair; every button and the title
-        /// button just close the window.
+        /// button close the window, and "now" on a diagnosis tip first jumps to the diagnosis tab.
         /// </summary>
         public PushTips(string tiptxt, bool isOneButton = true, bool isDgnssTip = false)
         {
@@ -53,6 +53,9 @@ namespace Zaltetec.Monitoring.View.Views
         }
         private void DealWith_Now(object sender, RoutedEventArgs e)
         {
+            // 新智能诊断提示：跳转到智能诊断页查看
+            if (isDgnssTip)
+                (Application.Current.MainWindow as MainWindow).SelectionDgnss();
             Close();
         }
         private void DealWith_Later(object sender, RoutedEventArgs e)

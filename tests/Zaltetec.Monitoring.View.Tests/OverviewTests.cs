@@ -1,0 +1,148 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Threading;
+using Xunit;
+using Zaltetec.Monitoring.Client;
+using Zaltetec.Monitoring.View.Controls;
+using Zaltetec.Monitoring.View.HWChannel;
+using Zaltetec.Monitoring.View.Model;
+using Zaltetec.Monitoring.View.Provider;
+using Zaltetec.Monitoring.View.ViewModel;
+
+namespace Zaltetec.Monitoring.View.Tests
+{
+    /// <summary>
+    /// 总览页(风场总览、参数列表、分布图位置、实时报警)的视图模型，数据来自替身服务器
+    /// </summary>
+    [Collection("Server")]
+    public class OverviewTests
+    {
+        private static void LoginAndWait(Func<bool> until)
+        {
+            ConnectError error;
+            Assert.True(ServerFixture.Login("admin", "admin123", out error));
+            for (int i = 0; i < 150 && !until(); i++)
+            {
+                Thread.Sleep(200);
+            }
+        }
+
+        /// <summary>
+        /// FanViewModel的构造函数建WPF路由命令(Mono没有PresentationCore)：绕过构造函数，只设所用的字段
+        /// </summary>
+        private static FanViewModel OverviewModel()
+        {
+            var vm = (FanViewModel)FormatterServices.GetUninitializedObject(typeof(FanViewModel));
+            BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(FanViewModel).GetField("timer", f).SetValue(vm, new System.Timers.Timer(1000));
+            typeof(FanViewModel).GetField("dispAlarms", f).SetValue(vm, new ObservableCollection<AlarmModel>());
+            typeof(FanViewModel).GetField("dispIntlDgns", f).SetValue(vm, new ObservableCollection<IntllgntDgnssListModel>());
+            typeof(HWViewModelBase).GetField("provider", f).SetValue(vm, TcpProvider.Instance);
+            return vm;
+        }
+
+        [Fact]
+        public void OverviewCountsMatchTheDevicesEachFilterShows()
+        {
+            FanViewModel vm = null;
+            LoginAndWait(() =>
+            {
+                vm = vm ?? OverviewModel();
+                StatisticModel s = vm.Statistic;
+                var fans = vm.Fans.ToList();
+                Func<DisplayMode, uint> n = m => (uint)fans.Count(fan => fan.IsVisible(m));
+                return s.TotalCount == fans.Count && s.NormalCount == n(DisplayMode.Normal) && s.WarnRunnigCount == n(DisplayMode.Warn)
+                    && s.WarnStopCount == n(DisplayMode.WarnStop) && s.AlarmCount == n(DisplayMode.Alarm)
+                    && s.StopCount == n(DisplayMode.Stop) && s.FailCount == n(DisplayMode.CommFail);
+            });
+            Assert.Equal(4u, vm.Statistic.TotalCount);
+            Assert.Equal(TcpProvider.Instance.PointNameNoUnits, vm.Points.Select(p => p.PointName));
+
+        }
+
+        [Fact]
+        public void ParameterTableListsMatchTheGridHeadersAndFilterKeepsOneCollection()
+        {
+            LoginAndWait(() => TcpProvider.Instance.Fans.All(f => f.Status != FanSts.Nodata));
+            var vm = new ParaListViewModel(TcpProvider.Instance);
+
+            // 列表的点位名(配置中的序号)与表格列头的名称一致，列才能按列表显示
+            for (int i = 0; i < TcpProvider.Instance.PointNameNoUnits.Count; i++)
+            {
+                var th = new TwoLinesHeader { ParaName = TcpProvider.Instance.PointNameNoUnits[i], ParaUnit = TcpProvider.Instance.PointUnits[i] };
+                Assert.Equal(vm.pointNames[i], th.ToString());
+            }
+
+            ObservableCollection<FanModel> all = vm.Fans;
+            Assert.Equal(4, all.Count);
+            vm.SelectedDisplayMode = DisplayMode.Normal;
+            Assert.Same(all, vm.Fans);
+            Assert.All(vm.Fans, f => Assert.True(f.IsVisible(DisplayMode.Normal)));
+        }
+
+        [Fact]
+        public void SavedPositionsAreReadBackByTheProvider()
+        {
+            LoginAndWait(() => TcpProvider.Instance.Fans.Count == 4);
+            FanViewModel vm = OverviewModel();
+            foreach (FanModel fan in vm.Fans)
+            {
+                fan.X = fan.Fanid * 11;
+                fan.Y = fan.Fanid * 7;
+            }
+
+            vm.OnSaveLocal(null);
+
+            var read = new TcpProvider().FanXYConfigs;
+            File.Delete("fanslist");
+            Assert.Equal(vm.Fans.Select(f => f.Fanid * 11.0), read.Select(c => c.X));
+            Assert.Equal(vm.Fans.Select(f => f.Fanid * 7.0), read.Select(c => c.Y));
+        }
+
+        [Fact]
+        public void RealtimeAlarmsListTheFaultsOfADeviceInFault()
+        {
+            var vm = new AlarmViewModel(TcpProvider.Instance);
+            string faulty = null;
+            LoginAndWait(() =>
+            {
+                vm.SelectedDevice = vm.Fans[0];
+                vm.SelectedType = "故障";
+                vm.StartCmd.Execute(null);
+                vm.StopCmd.Execute(null);
+                faulty = vm.Alarms.Select(a => a.FanName).FirstOrDefault();
+                return faulty != null;
+            });
+            Assert.NotNull(faulty);
+            Assert.All(vm.Alarms, a => Assert.Equal("故障", a.AlarmType));
+        }
+
+        [Fact]
+        public void DeviceWithFailedCommunicationShowsNoStaleFaultsAndCountsAsCommFail()
+        {
+            LoginAndWait(() => TcpProvider.Instance.Fans.All(f => f.Inialized));
+            FanModel live = TcpProvider.Instance.Fans[0];
+            var fan = new FanModel { Fanid = 9, Name = "F9" };
+            fan.SetPoints(live.ProtocolVer, live.FanType);
+            fan.Status = FanSts.Alarm;
+            fan.AlarmPoints.OfType<BinPoint>().First().UIntValue = 1;
+
+            var vm = new AlarmViewModel(TcpProvider.Instance);
+            vm.SelectedDevice = fan;
+            vm.SelectedType = "所有";
+            vm.StartCmd.Execute(null);
+            vm.StopCmd.Execute(null);
+            Assert.Equal("F9", vm.Alarms.Single().FanName);
+
+            fan.Status = FanSts.Fail;
+            vm.StartCmd.Execute(null);
+            vm.StopCmd.Execute(null);
+            Assert.Empty(vm.Alarms);
+            Assert.True(fan.IsVisible(DisplayMode.CommFail));
+        }
+    }
+}
