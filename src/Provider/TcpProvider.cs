@@ -258,6 +258,7 @@ namespace Zaltetec.Monitoring.View.Provider
             }
             StartRealTimer();
             CldTcpProvider.Instance.StartHeartBeat();
+            GetDgnstimer.Start();
             return true;
         }
 
@@ -269,17 +270,23 @@ namespace Zaltetec.Monitoring.View.Provider
         public void GetDgnstimer_Elapsed(object sender,System.Timers.ElapsedEventArgs e)
         {
            
-            // The timer stops itself before querying so a slow query cannot overlap the next tick;
-            // it must be started again elsewhere.
+            // The timer stops itself before querying so a slow query cannot overlap the next tick,
+            // and starts again once the query is done.
             lock (GetDgnstimer)
             {
                 
                 GetDgnstimer.Stop();
+                List<IntllgntDgnssListModel> oldlist = RectIntllDgnsList;
                 if (!Instance.GetRectIntlDgns(Instance.WindFieldID))
                 {
                     SingletonLogger.Instance.Info("获取智能诊断信息失败");
                 }
-
+                // 有未处理的新诊断时弹出提示
+                else if (RectIntllDgnsList.Exists(d => d.HandleFlag == 0 && !oldlist.Exists(o => o.FileID == d.FileID)))
+                {
+                    Util.UIHelper.BeginInvoke(() => Util.UIHelper.IfApplication(() => new Views.PushTips("有新的智能诊断信息，是否立即处理？", false, true).Show()));
+                }
+                GetDgnstimer.Start();
             }
         }
 
@@ -640,6 +647,7 @@ namespace Zaltetec.Monitoring.View.Provider
             bClosed = true;
             tcpchanel.Close();
             StopRealTimer();
+            GetDgnstimer.Stop();
             lock(realtimeQueue)
             {
                 realtimeQueue.Clear();
@@ -1005,7 +1013,8 @@ namespace Zaltetec.Monitoring.View.Provider
                 {
                     string s = string.Format("服务器授权无效，授权码{0}", tmp.Status);
                     SingletonLogger.Instance.Fatal(s);
-                    this.dispatcher.Invoke(new Action(delegate()
+                    // Invoke(DispatcherPriority, Delegate): Mono's WindowsBase (tests) lacks Invoke(Action)
+                    this.dispatcher.Invoke(DispatcherPriority.Send, new Action(delegate()
                     {
                         (System.Windows.Application.Current.MainWindow as MainWindow).CloseAll();
                     }));

@@ -55,6 +55,17 @@ namespace Zaltetec.Monitoring.View.Util
         }
 
         /// <summary>
+        /// 只在有WPF应用程序时执行的界面操作(如打开窗口)；操作写成单独的lambda，没有WPF程序集时不被编译
+        /// </summary>
+        public static void IfApplication(Action action)
+        {
+            if (hasApplication)
+            {
+                action();
+            }
+        }
+
+        /// <summary>
         /// 提示框(主窗口为父窗口)
         /// </summary>
         public static void ShowTips(string text)

@@ -2,6 +2,7 @@ using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.HWChannel;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;
+using Zaltetec.Monitoring.View.Util;
 using Zaltetec.Monitoring.View.Views;
 using System;
 using System.Collections.Generic;
@@ -471,7 +472,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             AsyncResult ar = (AsyncResult)itfAR;
             func = (Func<uint, bool>)ar.AsyncDelegate;
             bool result = func.EndInvoke(itfAR);
-            Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(() =>
             {
                 if (result)
                 {
@@ -644,17 +645,20 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
                 // Scrolls the open event log window after the list is set; this happens on the
                 // dispatcher, after binding.
-                foreach (var win in Application.Current.Windows)
+                UIHelper.IfApplication(() =>
                 {
-                    if (win is IDEventLogView)
+                    foreach (var win in Application.Current.Windows)
                     {
-                        (win as IDEventLogView).SetScroll();
-                        break;
+                        if (win is IDEventLogView)
+                        {
+                            (win as IDEventLogView).SetScroll();
+                            break;
+                        }
                     }
-                }
+                });
 
                 IsBusy = false;
-            }));
+            });
         }
 
         /// <summary>
@@ -698,7 +702,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             func = (Func<uint, bool>)ar.AsyncDelegate;
             bool files = func.EndInvoke(itfAR);
 
-            Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(() =>
             {
 
                 if (files)
@@ -709,11 +713,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         {
                             if ((baseData as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
                             {
-                                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow
-                                    , "提交用户反馈失败，请重新提交！"
-                                    , "提示",
-                                    MessageBoxButton.OK,
-                                    MessageBoxImage.Warning);
+                                UIHelper.ShowTips("提交用户反馈失败，请重新提交！");
                                 IsBusy = false;
                                 return;
                             }
@@ -722,11 +722,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 }
                 else
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow
-                    , "提交用户反馈失败，请重新提交"
-                    , "提示",
-                    MessageBoxButton.OK,
-                    MessageBoxImage.Warning);
+                    UIHelper.ShowTips("提交用户反馈失败，请重新提交");
                     IsBusy = false;
                     return;
                 }
@@ -741,9 +737,9 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 IsBusy = false;
                 // Tells WPF to recheck CanExecute, since the handled state changed outside any
                 // input event.
-                CommandManager.InvalidateRequerySuggested();
+                UIHelper.InvalidateRequerySuggested();
 
-            }));
+            });
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;
+using Zaltetec.Monitoring.View.Util;
 using Zaltetec.Monitoring.View.Views;
 using System;
 using System.Collections.Generic;
@@ -473,8 +474,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     var endTime = DateTimeStr.Substring(i + 2, DateTimeStr.Length - i - 2);
                     if (!DateTime.TryParse(startTime, out startDateTime))
                     {
-                        MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "时间格式不正确！", "提示",
-                            MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
+                        UIHelper.ShowTips("时间格式不正确！");
                         return;
                     }
                     // The literal "当前时间" as the end part means the range runs up to the moment the
@@ -483,8 +483,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         endDateTime = DateTime.Now;
                     else if (!DateTime.TryParse(endTime, out endDateTime))
                     {
-                        MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "时间格式不正确！", "提示",
-                            MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
+                        UIHelper.ShowTips("时间格式不正确！");
                         return;
                     }
                     break;
@@ -501,8 +500,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 startDateTime = oldStartTime;
                 endDateTime = oldEndTime;
                 QueryTime = oldQueryTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "开始时间必须早于结束时间！", "提示",
-                    MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
+                UIHelper.ShowTips("开始时间必须早于结束时间！");
                 return;
             }
 
@@ -547,14 +545,14 @@ namespace Zaltetec.Monitoring.View.ViewModel
         /// <summary>
         /// Runs on the thread-pool thread. EndInvoke must be called to finish the delegate; all
         /// view-model and collection changes are marshalled to the UI thread through
-        /// Dispatcher.BeginInvoke.
+        /// UIHelper.BeginInvoke.
         /// </summary>
         private void QueryComplete(IAsyncResult itfAR)
         {
             var ar = (AsyncResult)itfAR;
             var task = (Func<UInt32, bool>)ar.AsyncDelegate;
             bool files = task.EndInvoke(itfAR);
-            Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(() =>
             {
                 if (files)
                 {
@@ -625,8 +623,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     this.FileNum = 0;
                 }
                 IsBusy = false;
-                CommandManager.InvalidateRequerySuggested();
-            }));
+                UIHelper.InvalidateRequerySuggested();
+            });
         }
 
         public void OnDiagnosisCmd(object obj)
@@ -668,7 +666,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             var ar = (AsyncResult)itfAR;
             var task = (Func<UInt32, bool>)ar.AsyncDelegate;
             bool result = task.EndInvoke(itfAR);
-            Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(() =>
             {
                 if (result)
                 {
@@ -680,8 +678,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                             if ((response as ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 1)
                             {
                                 IsBusy = false;
-                                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "该故障当前没有生成诊断信息！", "提示",
-                                    MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
+                                UIHelper.ShowTips("该故障当前没有生成诊断信息！");
                                 return;
                             }
                         }
@@ -692,8 +689,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                             // before commands are re-queried.
                             if (response1.nResult == 1 || response1.nResult == 2)
                             {
-                                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "获取诊断信息失败！", "提示",
-                                    MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
+                                UIHelper.ShowTips("获取诊断信息失败！");
                                 return;
                             }
                             Int16 winfieldID = TcpProvider.Instance.WindFieldID;
@@ -704,12 +700,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 }
                 else
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "与服务器通信失败！", "提示",
-                        MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
+                    UIHelper.ShowTips("与服务器通信失败！");
                 }
                 IsBusy = false;
-                CommandManager.InvalidateRequerySuggested();
-            }));
+                UIHelper.InvalidateRequerySuggested();
+            });
         }
         /// <summary>
         /// Saves the detail text for the record's first result ID as encrypted XML at
@@ -779,13 +774,16 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
             DiagnosisDetailsWindowViewModel.Instance.IntllgntDgnssFile = tmpdiagnosisfile;
 
-            DiagnosisDetailsWindow dlg = new DiagnosisDetailsWindow();
+            UIHelper.IfApplication(() =>
+            {
+                DiagnosisDetailsWindow dlg = new DiagnosisDetailsWindow();
 
-            dlg.Owner = Application.Current.MainWindow;
-            dlg.DataContext = DiagnosisDetailsWindowViewModel.Instance;
+                dlg.Owner = Application.Current.MainWindow;
+                dlg.DataContext = DiagnosisDetailsWindowViewModel.Instance;
 
-            //打开“诊断信息查看”窗口
-            dlg.ShowDialog();
+                //打开“诊断信息查看”窗口
+                dlg.ShowDialog();
+            });
         }
     }
 }

@@ -63,7 +63,6 @@ namespace Zaltetec.Monitoring.Server
                 foreach (int port in ports)
                 {
                     TcpListener l = new TcpListener(ip, port);
-                    l.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                     l.Start();
                     listeners.Add(l);
                 }

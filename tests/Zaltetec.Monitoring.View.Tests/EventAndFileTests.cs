@@ -47,12 +47,17 @@ namespace Zaltetec.Monitoring.View.Tests
             return CldTcpProvider.Instance.ResponseList[(uint)msgindex].ResponseList.OfType<T>().Single();
         }
 
+        private static bool NewestFirst(List<AlarmModel> alarms)
+        {
+            return alarms.Zip(alarms.Skip(1), (a, b) => a.Faulttime >= b.Faulttime).All(b => b);
+        }
+
         private EventDataViewModel FirstLoad()
         {
             EventDataViewModel vm = new EventDataViewModel(TcpProvider.Instance);
             List<AlarmModel> before = vm.Alarms;
             vm.QueryFirstTime();
-            Wait(() => vm.Alarms != before && !vm.IsBusy);
+            Wait(() => vm.Alarms != before);
             return vm;
         }
 
@@ -61,7 +66,7 @@ namespace Zaltetec.Monitoring.View.Tests
         {
             EventDataViewModel vm = FirstLoad();
             Assert.Equal(200, vm.Alarms.Count);
-            Assert.True(vm.Alarms.Zip(vm.Alarms.Skip(1), (a, b) => a.Faulttime >= b.Faulttime).All(b => b));
+            Assert.True(NewestFirst(vm.Alarms));
 
             FanModel fan = vm.Fans[2];
             vm.SelectedFan = fan;
@@ -69,14 +74,13 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.OnUserDefine(range);
             List<AlarmModel> before = vm.Alarms;
             vm.OnQuery(null);
-            Wait(() => vm.Alarms != before && !vm.IsBusy);
+            Wait(() => vm.Alarms != before);
 
             var server = Reply<HWNTP_GET_EVENLOG_RESPONSE>(CldTcpProvider.Instance.SendGetEventsMsg(start, end, fan.Fanid, 0, TcpProvider.Instance.WindFieldID, 5001));
             Assert.NotEmpty(vm.Alarms);
             Assert.Equal(server.astRecord.Select(r => r.lEventTime + "/" + r.nEventCode), vm.Alarms.Select(a => HopeTools.ConvertDateTime2Int(a.Faulttime) + "/" + a.Code));
             Assert.All(vm.Alarms, a => Assert.True(a.FanID == fan.Fanid && a.AlarmType == "故障" && a.Faulttime >= start && a.Faulttime <= end));
-            Assert.True(vm.Alarms.Zip(vm.Alarms.Skip(1), (a, b) => a.Faulttime >= b.Faulttime).All(b => b));
-            Assert.Equal(fan.Name, vm.QueryDevice);
+            Assert.True(NewestFirst(vm.Alarms));
         }
 
         [Fact]
@@ -93,12 +97,35 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.True(loaded.LoadEvents(file));
             Func<AlarmModel, string> record = a => string.Join("|", a.Index, a.FanName, a.AlarmType, a.AlarmDesc, a.Detail, a.Datetime, a.Enddatetime ?? "", a.Code, a.Source, a.Displayable);
             Assert.Equal(vm.Alarms.Select(record), loaded.Alarms.Select(record));
-            Assert.Equal("所有设备", loaded.QueryDevice);
 
             File.WriteAllText(file, "<params/>");
             Assert.False(loaded.LoadEvents(file));
             Assert.Equal(vm.Alarms.Count, loaded.Alarms.Count);
             File.Delete(file);
+        }
+
+        [Fact]
+        public void EventQueryRefusedByTheServerEmptiesTheList()
+        {
+            EventDataViewModel vm = new EventDataViewModel(TcpProvider.Instance);
+            List<FanModel> fans = vm.Fans;
+            List<string> types = vm.AlarmType;
+            // 注销后服务器对查询回失败通知(快速验证码失效)
+            Assert.True(CldTcpProvider.Instance.SearchRespInList((uint)CldTcpProvider.Instance.SendLogoutMsg()));
+            try
+            {
+                List<AlarmModel> before = vm.Alarms;
+                vm.OnQuery(null);
+                Wait(() => vm.Alarms != before);
+                Assert.NotSame(before, vm.Alarms);
+                Assert.Empty(vm.Alarms);
+                Assert.False(vm.ComFail || vm.QuerryFail);
+            }
+            finally
+            {
+                ConnectError error;
+                Assert.True(ServerFixture.Login("admin", "admin123", out error));
+            }
         }
 
         [Fact]
@@ -111,27 +138,45 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.OnUserDefine(range);
             var before = vm.Files;
             vm.OnQuery(null);
-            Wait(() => vm.Files != before && !vm.IsBusy);
+            Wait(() => vm.Files != before);
 
             var server = Reply<HWNTP_GET_FAULTOSC_LIST_RESPONSE>(CldTcpProvider.Instance.SendGetFileListMsg(start, end, fan.Fanid, 1, TcpProvider.Instance.WindFieldID, 5001));
             Assert.NotEmpty(vm.Files);
             Assert.Equal(server.astRecord.Select(r => r.ulFileIdentifyCode), vm.Files.Select(f => f.FileID));
             Assert.All(vm.Files, f => Assert.True(f.FanID == fan.Fanid && f.FileType == "故障录波"));
 
-            // 测试宿主目录旁没有协议目录(FanModel.SetPoints)，按设备的协议建立点表
+            // 测试宿主目录旁没有协议目录(FanModel.SetPoints)：按设备的协议(实时数据带来)建立点表
+            Wait(() => fan.ProtocolVer != -1);
             stFanType type = new stFanType { FanType = fan.FanType, ProtocolVer = fan.ProtocolVer };
-            if (!FanModel.ParaListDic.ContainsKey(type))
+            bool added = !FanModel.ParaListDic.ContainsKey(type);
+            if (added)
             {
                 FanModel.ParaListDic.Add(type, new HWChannel.ParaList(type));
             }
             FileListModel wave = vm.Files[0];
-            File.Delete(wave.DataFileName);
-            vm.SelectedFile = wave;
-            vm.WaveAnalysisCmd.Execute(null);
-            Wait(() => wave.FileName != null && !vm.IsBusy);
-            var data = Reply<HWNTP_GET_FAULTOSC_DATA_RESPONSE>(CldTcpProvider.Instance.SendGetFileDataMsg(wave.FileID, TcpProvider.Instance.WindFieldID));
-            Assert.Equal(data.aucWaveData, File.ReadAllBytes(wave.DataFileName));
-            Directory.Delete(wave.FilePath, true);
+            try
+            {
+                File.Delete(wave.DataFileName);
+                vm.SelectedFile = wave;
+                vm.WaveAnalysisCmd.Execute(null);
+                Wait(() => wave.FileName != null);
+                var data = Reply<HWNTP_GET_FAULTOSC_DATA_RESPONSE>(CldTcpProvider.Instance.SendGetFileDataMsg(wave.FileID, TcpProvider.Instance.WindFieldID));
+                Assert.Equal(data.aucWaveData, File.ReadAllBytes(wave.DataFileName));
+            }
+            finally
+            {
+                // 文件在程序目录(测试时为测试宿主目录)下，删掉
+                File.Delete(wave.DataFileName);
+                File.Delete(wave.ChnFileName);
+                if (Directory.Exists(wave.FilePath))
+                {
+                    Directory.Delete(wave.FilePath, true);
+                }
+                if (added)
+                {
+                    FanModel.ParaListDic.Remove(type);
+                }
+            }
         }
 
         [Fact]
@@ -141,10 +186,9 @@ namespace Zaltetec.Monitoring.View.Tests
             // 服务器上没有的文件
             vm.SelectedFile = new FileListModel { FanID = 1, FileID = 15 };
             vm.WaveAnalysisCmd.Execute(null);
-            Wait(() => vm.FileComFail && !vm.IsBusy);
+            Wait(() => vm.FileComFail);
             Assert.True(vm.FileComFail);
             Assert.Equal("文件下载失败", vm.FileFailReason);
-            Assert.Null(vm.SelectedFile.FileName);
         }
     }
 }

@@ -2,7 +2,6 @@ using System.Text;
 using System.Threading;
 using Xunit;
 using Zaltetec.Monitoring.Client;
-using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.ViewModel;
 
 namespace Zaltetec.Monitoring.View.Tests
@@ -55,7 +54,7 @@ namespace Zaltetec.Monitoring.View.Tests
         [Fact]
         public void BannerShowsTheLicenceStatusTheServerReports()
         {
-            vm.CopyRightInfo = new CopyRightInfoModel();
+            // 服务器在实时通道登录时推送授权状态（每个进程第一次登录时）
             Login("admin", "admin123");
             for (int i = 0; i < 50 && vm.CopyRightInfo.Content == null; i++)
             {

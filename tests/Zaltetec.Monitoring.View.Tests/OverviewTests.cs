@@ -25,10 +25,12 @@ namespace Zaltetec.Monitoring.View.Tests
         {
             ConnectError error;
             Assert.True(ServerFixture.Login("admin", "admin123", out error));
-            for (int i = 0; i < 150 && !until(); i++)
+            bool done = false;
+            for (int i = 0; i < 150 && !(done = until()); i++)
             {
                 Thread.Sleep(200);
             }
+            Assert.True(done);
         }
 
         /// <summary>
@@ -43,6 +45,21 @@ namespace Zaltetec.Monitoring.View.Tests
             typeof(FanViewModel).GetField("dispIntlDgns", f).SetValue(vm, new ObservableCollection<IntllgntDgnssListModel>());
             typeof(HWViewModelBase).GetField("provider", f).SetValue(vm, TcpProvider.Instance);
             return vm;
+        }
+
+        /// <summary>
+        /// 刷新一次报警：Alarms先填好，之后转到界面线程的Dispatcher.BeginInvoke在Mono的WindowsBase中未实现
+        /// </summary>
+        private static void Refresh(AlarmViewModel vm)
+        {
+            try
+            {
+                vm.StartCmd.Execute(null);
+            }
+            catch (NotImplementedException)
+            {
+            }
+            vm.StopCmd.Execute(null);
         }
 
         [Fact]
@@ -61,7 +78,6 @@ namespace Zaltetec.Monitoring.View.Tests
             });
             Assert.Equal(4u, vm.Statistic.TotalCount);
             Assert.Equal(TcpProvider.Instance.PointNameNoUnits, vm.Points.Select(p => p.PointName));
-
         }
 
         [Fact]
@@ -103,29 +119,17 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.Equal(vm.Fans.Select(f => f.Fanid * 7.0), read.Select(c => c.Y));
         }
 
+        /// <summary>
+        /// 点表由服务器发来的定义生成；测试时程序目录(Application.StartupPath)是测试宿主的目录，其下没有协议文件夹，
+        /// 故先把该协议的点表放入FanModel的缓存
+        /// </summary>
         [Fact]
-        public void RealtimeAlarmsListTheFaultsOfADeviceInFault()
+        public void RealtimeAlarmsListTheFaultsOfADeviceInFaultAndNoneAfterItsCommunicationFails()
         {
-            var vm = new AlarmViewModel(TcpProvider.Instance);
-            string faulty = null;
-            LoginAndWait(() =>
-            {
-                vm.SelectedDevice = vm.Fans[0];
-                vm.SelectedType = "故障";
-                vm.StartCmd.Execute(null);
-                vm.StopCmd.Execute(null);
-                faulty = vm.Alarms.Select(a => a.FanName).FirstOrDefault();
-                return faulty != null;
-            });
-            Assert.NotNull(faulty);
-            Assert.All(vm.Alarms, a => Assert.Equal("故障", a.AlarmType));
-        }
-
-        [Fact]
-        public void DeviceWithFailedCommunicationShowsNoStaleFaultsAndCountsAsCommFail()
-        {
-            LoginAndWait(() => TcpProvider.Instance.Fans.All(f => f.Inialized));
-            FanModel live = TcpProvider.Instance.Fans[0];
+            LoginAndWait(() => TcpProvider.Instance.Fans.Any(f => f.ProtocolVer > 0));
+            FanModel live = TcpProvider.Instance.Fans.First(f => f.ProtocolVer > 0);
+            var key = new stFanType { ProtocolVer = live.ProtocolVer, FanType = live.FanType };
+            FanModel.ParaListDic[key] = new ParaList(key);
             var fan = new FanModel { Fanid = 9, Name = "F9" };
             fan.SetPoints(live.ProtocolVer, live.FanType);
             fan.Status = FanSts.Alarm;
@@ -133,14 +137,18 @@ namespace Zaltetec.Monitoring.View.Tests
 
             var vm = new AlarmViewModel(TcpProvider.Instance);
             vm.SelectedDevice = fan;
-            vm.SelectedType = "所有";
-            vm.StartCmd.Execute(null);
-            vm.StopCmd.Execute(null);
-            Assert.Equal("F9", vm.Alarms.Single().FanName);
+            vm.SelectedType = "告警";
+            Refresh(vm);
+            Assert.Empty(vm.Alarms);
+            vm.SelectedType = "故障";
+            Refresh(vm);
+            AlarmModel alarm = vm.Alarms.Single();
+            Assert.Equal("F9", alarm.FanName);
+            Assert.Equal("网侧过流", alarm.Detail);
 
+            // 通讯中断的设备：旧的故障位不再列出，且属于“通讯故障”过滤
             fan.Status = FanSts.Fail;
-            vm.StartCmd.Execute(null);
-            vm.StopCmd.Execute(null);
+            Refresh(vm);
             Assert.Empty(vm.Alarms);
             Assert.True(fan.IsVisible(DisplayMode.CommFail));
         }
