@@ -123,6 +123,7 @@ namespace Zaltetec.Monitoring.Client
                 case MessageType.HWNTP_GET_FAULT_STAT: m = new HWNTP_GET_FAULTSTATISTICSDATA_RESPONSE(); break;
                 case MessageType.HWNTP_GET_DIAGNOSIS_LIST: m = new HWNTP_GET_DIAGNOSIS_LIST_RESPONSE(); break;
                 case MessageType.HWNTP_GET_DIAGNOSIS_DATA: m = new HWNTP_GET_DIAGNOSIS_DATA_RESPONSE(); break;
+                case MessageType.HWNTP_CFG_GET_SERVERSOFTWAREVER: m = new HWNTP_CFG_GET_SERVERSOFTWAREVER_RESPONSE(); break;
                 case MessageType.HWNTP_CFG_GET_WFCFGFILE:
                 case MessageType.SERVER_FILE_CONF: m = new GetServerFileConfResponse(); break;
                 case MessageType.HWNTP_GET_WFADAPTER:
@@ -908,6 +909,13 @@ namespace Zaltetec.Monitoring.Client
                 lAdapterSvnVer = r.ReadInt32(), lConvProVer = r.ReadInt32(), lConvModel = r.ReadInt32(), aulParamArray = Wire.ReadList(r, r.ReadUInt32).ToArray()
             });
         }
+    }
+
+    public class HWNTP_CFG_GET_SERVERSOFTWAREVER_RESPONSE : MessageBase
+    {
+        /// <summary>服务器软件版本</summary>
+        public string Version;
+        public override void Read(BinaryReader r) { Version = Wire.ReadString(r); }
     }
 
     public class GetServerConfigResponse : MessageBase

@@ -256,6 +256,15 @@ namespace Zaltetec.Monitoring.View.Provider
             {
                 return false;
             }
+            uint code = (uint)CldTcpProvider.Instance.SendGetServerSoftwareVerMsg();
+            if (CldTcpProvider.Instance.SearchRespInList(code))
+            {
+                HWNTP_CFG_GET_SERVERSOFTWAREVER_RESPONSE ver = CldTcpProvider.Instance.ResponseList[code].ResponseList[0] as HWNTP_CFG_GET_SERVERSOFTWAREVER_RESPONSE;
+                if (ver != null)
+                {
+                    ServerVersion = ver.Version;
+                }
+            }
             StartRealTimer();
             CldTcpProvider.Instance.StartHeartBeat();
             GetDgnstimer.Start();

@@ -215,6 +215,9 @@ namespace Zaltetec.Monitoring.Server
                 case MessageType.ENABLE_INV_REPORT:
                     c.Notice(code, type, 0, 0);
                     break;
+                case MessageType.HWNTP_CFG_GET_SERVERSOFTWAREVER:
+                    c.Send(type, code, Wire.Build(w => Wire.WriteString(w, typeof(FarmServer).Assembly.GetName().Version.ToString())));
+                    break;
                 case MessageType.ENABLE_WFDATA_REPORT:
                     c.WfReport = true;
                     c.Notice(code, type, 0, 0);

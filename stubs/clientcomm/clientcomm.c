@@ -1,21 +1,31 @@
 /*
  * Stand-in for clientcomm.dll, the native transport that Provider/CldTcpProvider.cs DllImports
  * (the identify-code path). Only the members the program calls. Built with gcc as libclientcomm.so
- * next to the program; Mono loads it for DllImport("clientcomm.dll").
+ * next to the program; Mono loads it for DllImport("clientcomm.dll"). On Windows it builds as clientcomm.dll
+ * with MinGW-w64 gcc (see the _WIN32 block).
  * Frames are those of lib/Zaltetec.Monitoring.Client/Wire.cs:
  *   int32 payload length | uint16 message type | uint32 identify code | payload   (little-endian)
  * Each posted message goes out under a fresh identify code, which is returned; a reader thread per
  * server hands every received frame to the handler registered for that server.
  */
+#ifdef _WIN32
+/* Windows: MinGW-w64 gcc (winpthreads), gcc -shared -O2 -static -pthread -o clientcomm.dll clientcomm.c -lws2_32 */
+#include <winsock2.h>
+#include <ws2tcpip.h>
+#define close closesocket
+#define MSG_NOSIGNAL 0
+#define SHUT_RDWR SD_BOTH
+#else
 #include <arpa/inet.h>
 #include <netinet/in.h>
+#include <sys/socket.h>
+#include <sys/time.h>
+#include <unistd.h>
+#endif
 #include <pthread.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
-#include <sys/socket.h>
-#include <sys/time.h>
-#include <unistd.h>
 
 typedef int (*FN_MSG_HANDLE)(uint32_t ulIdentifyCode, uint16_t unMsgType, void *pstMsg, int32_t lMsgLen);
 
@@ -83,6 +93,11 @@ static int open_server(server_t *s)
     memset(&addr, 0, sizeof addr);
     addr.sin_family = AF_INET;
     addr.sin_port = htons(s->port);
+#ifdef _WIN32
+    static int started;
+    WSADATA wsa;
+    if (!started) started = WSAStartup(MAKEWORD(2, 2), &wsa) == 0;
+#endif
     if (inet_pton(AF_INET, s->ip, &addr.sin_addr) != 1) return -1;
     int fd = socket(AF_INET, SOCK_STREAM, 0);
     if (fd < 0) return -1;

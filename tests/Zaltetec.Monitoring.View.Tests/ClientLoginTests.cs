@@ -31,6 +31,7 @@ namespace Zaltetec.Monitoring.View.Tests
             ConnectError error;
             Assert.True(ServerFixture.Login("admin", "admin123", out error));
             Assert.True(TcpProvider.Instance.IsOpen);
+            Assert.False(string.IsNullOrEmpty(TcpProvider.Instance.ServerVersion));
 
             string statuses = null, values = null;
             bool statusChanged = false, valueChanged = false;
