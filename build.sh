@@ -2,6 +2,5 @@
 # Builds everything (libraries, program, stand-ins incl. the native clientcomm one, tests) and runs the tests.
 set -euo pipefail
 cd "$(dirname "$0")"
-export MONO_IOMAP=all
 dotnet build Zaltetec.Monitoring.View.sln
 dotnet test Zaltetec.Monitoring.View.sln --no-build

@@ -228,8 +228,6 @@ namespace Zaltetec.Monitoring.View
                     MainWindowViewModel.ShowMessageBox(this, reason, "登录失败", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
-                // 按登录账户的角色设置权限
-                CldTcpProvider.Instance.UserRole = CldTcpProvider.Instance.UserRole;
                 currentModel.IsUpLevel3 = CldTcpProvider.Instance.UserRole > 3;
                 currentModel.CurrentPassword = System.Text.Encoding.Default.GetBytes(password);
                 pbCldPassword.Clear();

@@ -15,6 +15,7 @@ using Zaltetec.Monitoring.View.ViewModel;
 using System.Windows.Threading;
 using System.Data.SQLite;
 using Zaltetec.Monitoring.Log;
+using Zaltetec.Monitoring.View.Util;
 
 namespace Zaltetec.Monitoring.View.Model
 {
@@ -74,7 +75,7 @@ namespace Zaltetec.Monitoring.View.Model
             // The series list is built asynchronously on the application dispatcher, so
             // DataSeriesReal1 keeps its old value, possibly null, until this queued action runs.
             // Code that reads it right after setting Points1 can see the previous list.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(new Action(() =>
             {
                 if (points1 == null)
                 {
@@ -101,7 +102,7 @@ namespace Zaltetec.Monitoring.View.Model
                     ds1.Opacity = 1;
                     // The colour is chosen by series position, so curve N in chart 1 and curve N
                     // in chart 2 share a colour.
-                    ds1.Color = BackgroundConverter.BrushArray[idx];
+                    UIHelper.IfApplication(() => ds1.Color = BackgroundConverter.BrushArray[idx]);
                     ds1.ShowInLegend = false;
                     ds1.ShadowEnabled = false;
                     ds1.Bevel = false;
@@ -116,7 +117,7 @@ namespace Zaltetec.Monitoring.View.Model
         {
             // This runs queued on the application dispatcher like BuildDataSeriesReal1, so
             // DataSeriesReal2 is only replaced once the queued action runs.
-            Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+            UIHelper.BeginInvoke(new Action(() =>
            {
                if (points2 == null)
                {
@@ -137,7 +138,7 @@ namespace Zaltetec.Monitoring.View.Model
                    ds1.ToolTipText = (idx + 1).ToString() + " : #YValue";
                    ds1.XValueType = ChartValueTypes.DateTime;
                    ds1.Opacity = 1;
-                   ds1.Color = BackgroundConverter.BrushArray[idx];
+                   UIHelper.IfApplication(() => ds1.Color = BackgroundConverter.BrushArray[idx]);
                    ds1.ShowInLegend = false;
                    ds1.ShadowEnabled = false;
 
@@ -366,7 +367,7 @@ namespace Zaltetec.Monitoring.View.Model
                 {
                     // dvalue and now are declared inside the loop, so each queued update keeps its
                     // own value. The index is passed as an argument rather than captured from i.
-                    dispatcher.BeginInvoke(new Action<int>(delegate (int idx)
+                    dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<int>(delegate (int idx)
                     {
                         if (count >= TotalPoints)
                         {
@@ -418,7 +419,7 @@ namespace Zaltetec.Monitoring.View.Model
                 }
                 if (istrace)
                 {
-                    dispatcher.BeginInvoke(new Action<int>(delegate (int idx)
+                    dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action<int>(delegate (int idx)
                    {
                        if (count >= TotalPoints)
                        {

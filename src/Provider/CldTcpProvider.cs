@@ -1413,7 +1413,7 @@ namespace Zaltetec.Monitoring.View.Provider
                 error = ConnectError.LoginFailed;
                 return false;
             }
-            userRole = notice.stNoticeData.lValue;
+            UserRole = notice.stNoticeData.lValue;
             PresentPhoneNum = phonenum;
             GetFanInfo();
             return true;

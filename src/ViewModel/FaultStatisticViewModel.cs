@@ -59,16 +59,17 @@ namespace Zaltetec.Monitoring.View.ViewModel
         //查询的故障记录索引
         private int ftQueryIndex;
         //起始时间选择
+        // 选择框和图表的WPF类型字段按dynamic保存(用法不变)：测试在没有WPF程序集的Mono下运行，WPF类型的字段会使本类无法加载
 
-        private ComboBoxItem yearItem;
-        private ComboBoxItem halfYearItem;
-        private ComboBoxItem quarterItem;
-        private ComboBoxItem monthItem;
-        private ComboBoxItem halfMonthItem;
+        private dynamic yearItem;
+        private dynamic halfYearItem;
+        private dynamic quarterItem;
+        private dynamic monthItem;
+        private dynamic halfMonthItem;
         //设备，显示方式，显示数据选择
-        private ComboBoxItem devItem;
-        private ComboBoxItem displayDataItem;
-        private ComboBoxItem displayModeItem;
+        private dynamic devItem;
+        private dynamic displayDataItem;
+        private dynamic displayModeItem;
         //是否显示列表头属性
         private bool rowHeaderVisibl;
         //风机列表
@@ -237,49 +238,49 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
         #region 全部故障图标图
 
-        private Visifire.Charts.Chart chartExtPercent;
+        private dynamic chartExtPercent;
 
-        private Visifire.Charts.Chart chartDevFltNum;
+        private dynamic chartDevFltNum;
 
-        private Visifire.Charts.Chart chartDevFltNum2;
+        private dynamic chartDevFltNum2;
 
-        private Visifire.Charts.Chart chartDevFltNum3;
+        private dynamic chartDevFltNum3;
 
-        private Visifire.Charts.Chart chartDevFltNum4;
+        private dynamic chartDevFltNum4;
 
-        private Visifire.Charts.Chart chartDevFltNumFst;
+        private dynamic chartDevFltNumFst;
 
-        private Visifire.Charts.Chart chartFltsNum;
+        private dynamic chartFltsNum;
 
-        private Visifire.Charts.Chart chartFltsNumFst;
+        private dynamic chartFltsNumFst;
 
-        private Visifire.Charts.Chart chartOneDevFltNum;
+        private dynamic chartOneDevFltNum;
 
         #endregion 
 
         #region 内部故障图表图
 
-        private Visifire.Charts.Chart chartDevIntFltNum;
+        private dynamic chartDevIntFltNum;
 
-        private Visifire.Charts.Chart chartDevIntFltNum2;
+        private dynamic chartDevIntFltNum2;
 
-        private Visifire.Charts.Chart chartDevIntFltNum3;
+        private dynamic chartDevIntFltNum3;
 
-        private Visifire.Charts.Chart chartDevIntFltNum4;
+        private dynamic chartDevIntFltNum4;
 
-        private Visifire.Charts.Chart chartFstDevIntFlt;
+        private dynamic chartFstDevIntFlt;
 
-        private Visifire.Charts.Chart chartSndDevIntFlt;
+        private dynamic chartSndDevIntFlt;
 
-        private Visifire.Charts.Chart chartThdDevIntFlt;
+        private dynamic chartThdDevIntFlt;
 
-        private Visifire.Charts.Chart chartIntFltNum;
+        private dynamic chartIntFltNum;
 
-        private Visifire.Charts.Chart chartFstIntFlt;
+        private dynamic chartFstIntFlt;
 
-        private Visifire.Charts.Chart chartSndIntFlt;
+        private dynamic chartSndIntFlt;
 
-        private Visifire.Charts.Chart chartThdIntFlt;
+        private dynamic chartThdIntFlt;
 
         //前3设备内部故障统计对象
         public FanModel FstDevIntFlt;
@@ -303,15 +304,15 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
         #region 外部故障图表图
 
-        private Visifire.Charts.Chart chartDevExtFltNum;
+        private dynamic chartDevExtFltNum;
 
-        private Visifire.Charts.Chart chartDevExtFltNum2;
+        private dynamic chartDevExtFltNum2;
 
-        private Visifire.Charts.Chart chartDevExtFltNum3;
+        private dynamic chartDevExtFltNum3;
 
-        private Visifire.Charts.Chart chartDevExtFltNum4;
+        private dynamic chartDevExtFltNum4;
 
-        private Visifire.Charts.Chart chartExtFltNum;
+        private dynamic chartExtFltNum;
 
         /// <summary>
         /// Faults without the internal rows and the total row. Rebuilt on every DrawChartExtFltNum
@@ -1231,11 +1232,28 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     return;
                 }
+                SaveFaultsCSV(sfd.FileName);
+            }
+            catch (Exception ex)
+            {
+                Log.SingletonLogger.Instance.Fatal(ex.Message);
+                Log.SingletonLogger.Instance.Debug(ex.StackTrace);
+                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "保存报表失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+        }
+
+        /// <summary>
+        /// 把表格写入选定的CSV文件
+        /// </summary>
+        public void SaveFaultsCSV(string fileName)
+        {
+            try
+            {
                 // The file layout written here is what OnLoadFaults expects. Line 1 is the period,
                 // line 2 the external count, line 3 the external percent, then an empty line. Next
                 // comes a header row of Fanids, then a row of names. Every following row is one
                 // fault: its name, one count per turbine, the row total and the level.
-                FileStream fs = new FileStream(sfd.FileName, FileMode.Create);
+                FileStream fs = new FileStream(fileName, FileMode.Create);
                 // Encoding.Default is the machine's ANSI code page. OnLoadFaults reads with the
                 // same encoding, so the Chinese labels round-trip on the same system.
                 StreamWriter sw = new StreamWriter(fs, System.Text.Encoding.Default);
@@ -1283,13 +1301,13 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 }
                 sw.Close();
                 fs.Close();
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, string.Format("保存成功，路径为：{0}", sfd.FileName), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                UIHelper.IfApplication(() => MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, string.Format("保存成功，路径为：{0}", fileName), "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk));
             }
             catch (Exception ex)
             {
                 Log.SingletonLogger.Instance.Fatal(ex.Message);
                 Log.SingletonLogger.Instance.Debug(ex.StackTrace);
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "保存报表失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                UIHelper.ShowTips("保存报表失败！");
             }
         }
 
@@ -2283,8 +2301,6 @@ namespace Zaltetec.Monitoring.View.ViewModel
         //装载事件故障
         private void OnLoadFaults(object obj)
         {
-            FileStream fs = null;
-            StreamReader sr = null;
             try
             {
                 Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
@@ -2295,15 +2311,33 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     return;
                 }
+                LoadFaults(dlg.FileName);
+            }
+            catch (Exception ex)
+            {
+                Log.SingletonLogger.Instance.Fatal(ex.Message);
+                Log.SingletonLogger.Instance.Debug(ex.StackTrace);
+                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "装载故障报表失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+        }
 
+        /// <summary>
+        /// 装载OnSaveFaultsCSV保存的报表
+        /// </summary>
+        public void LoadFaults(string fileName)
+        {
+            FileStream fs = null;
+            StreamReader sr = null;
+            try
+            {
                 // The file layout expected here is the one written by OnSaveFaultsCSV. Each header
                 // line is checked by its label before its value is used.
-                fs = new FileStream(dlg.FileName, FileMode.Open);
+                fs = new FileStream(fileName, FileMode.Open);
                 sr = new StreamReader(fs, System.Text.Encoding.Default);
                 string line = sr.ReadLine();
                 if (!line.Contains("时间段"))
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                     return;
                 }
                 // The value is everything after the first comma, so a period text that contains
@@ -2313,28 +2347,28 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 line = sr.ReadLine();
                 if (!line.Contains("外部故障个数"))
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                     return;
                 }
                 string str = line.Substring(line.IndexOf(',') + 1, line.Length - line.IndexOf(',') - 1);
                 int num = 0;
                 if (!int.TryParse(str, out num))
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                     return;
                 }
                 ExtFaultsNum = num;
                 line = sr.ReadLine();
                 if (!line.Contains("外部故障百分比"))
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                     return;
                 }
                 string sr1 = line.Substring(line.IndexOf(',') + 1, line.Length - line.IndexOf(',') - 1);
                 int num1 = 0;
                 if (!int.TryParse(sr1, out num1))
                 {
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                     return;
                 }
                 ExtFaultsPercent = num1;
@@ -2356,7 +2390,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     byte id;
                     if (!byte.TryParse(DevIDs[i + 1], out id))
                     {
-                        MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                         return;
                     }
                     fan.Fanid = id;
@@ -2396,7 +2430,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         int temp;
                         if (!int.TryParse(FltGroup[i + 1], out temp))
                         {
-                            MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "文件格式错误：该文件不是正确的故障统计报表文件！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                            UIHelper.ShowTips("文件格式错误：该文件不是正确的故障统计报表文件！");
                             return;
                         }
                         // Counts are keyed by Fanid, the same as live query results, so every
@@ -2416,16 +2450,16 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 // The internal count is the sum of the loaded internal rows (Level below 20).
                 InFaultsNum = DevIntFltNum.FaultNum.Values.Sum();
 
-                int idx = dlg.FileName.LastIndexOf('\\');
-                string tmpname = dlg.FileName.Substring(idx + 1, dlg.FileName.Length - idx - 1);
+                int idx = fileName.LastIndexOf('\\');
+                string tmpname = fileName.Substring(idx + 1, fileName.Length - idx - 1);
                 LoadFileName = tmpname;
 
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "装载故障报表成功！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                UIHelper.IfApplication(() => MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "装载故障报表成功！", "提示", MessageBoxButton.OK, MessageBoxImage.Asterisk));
 
                 // Drawing order matters. The first chart of each group computes the values that
                 // later charts read: DevIntFltNumInvert fills IntFaults and the top three
                 // turbines, and DrawChartIntFltNum picks the top three faults.
-                DrawChartExtPercent();
+                UIHelper.IfApplication(DrawChartExtPercent);
                 DrawChartDevFltNum();
                 // IsDevFlt2 is raised only while the overflow turbine charts are drawn, and
                 // lowered right after.
@@ -2478,7 +2512,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 }
                 Log.SingletonLogger.Instance.Fatal(ex.Message);
                 Log.SingletonLogger.Instance.Debug(ex.StackTrace);
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "装载故障报表失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
+                UIHelper.ShowTips("装载故障报表失败！");
             }
         }
 
@@ -2713,7 +2747,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             // when a reply was found for the request.
             bool fts = asyn.EndInvoke(itfAR); //故障统计成功标识
 
-            Dispatcher.BeginInvoke(new Action(
+            UIHelper.BeginInvoke(new Action(
                  () =>
                  {
                      List<FaultStatisticModel> tmp = new List<FaultStatisticModel>();
@@ -2829,7 +2863,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                      }
 
                     //全部故障
-                    DrawChartExtPercent();
+                    UIHelper.IfApplication(DrawChartExtPercent);
                     DrawChartDevFltNum();
                     IsDevFlt2 = true;
                     DrawChartDevFltNum2();
@@ -2875,7 +2909,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     // column changes cannot misalign the saved file.
                     listfans = new List<FanModel>(Fans);
                     IsBusy = false;
-                    CommandManager.InvalidateRequerySuggested();
+                    UIHelper.InvalidateRequerySuggested();
                 }));
         }
 

@@ -52,7 +52,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 try
                 {
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    Util.UIHelper.IfApplication(() => Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         if (Application.Current.MainWindow != null)
                         {
@@ -61,7 +61,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                                 (Application.Current.MainWindow as MainWindow).TheWait.Tips = value;
                             }
                         }
-                    }));
+                    })));
                 }
                 catch (Exception)
                 {

@@ -237,10 +237,10 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 if ("Fans".Equals(e.PropertyName))
                 {
                     var pl = Pointlist1.Where(point => point.Fan.IsEnbaled);
-                    Dispatcher.BeginInvoke(new Action(() => Pointlist1 = pl.ToList()));
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Pointlist1 = pl.ToList()));
 
                     var p2 = Pointlist2.Where(point => point.Fan.IsEnbaled);
-                    Dispatcher.BeginInvoke(new Action(() => Pointlist2 = p2.ToList()));
+                    Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => Pointlist2 = p2.ToList()));
                 }
             }
         }
@@ -871,12 +871,12 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 return;
             if (HistoryPointlist.Count == 0)
             {
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "请选择趋势图的通道信息。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("请选择趋势图的通道信息。");
                 return;
             }
             else if (HistoryPointlist.Count > 12)
             {
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "通道数不能大于12。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("通道数不能大于12。");
                 return;
             }
             // The previous range is kept so that every rejected query can restore startDateTime
@@ -886,7 +886,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             DateTime TempEndDateTime = endDateTime;
             if (DateTimeStr == null)
             {
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "请选择查询时间！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("请选择查询时间！");
                 return;
             }
             // The period string is expected as "start 到 end" with one space on each side of the
@@ -901,7 +901,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 startDateTime = TempStartDateTime;
                 endDateTime = TempEndDateTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "时间格式不正确！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("时间格式不正确！");
                 return;
             }
             // The literal end value means "up to now", so the end time is taken from the clock at
@@ -914,14 +914,14 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 startDateTime = TempStartDateTime;
                 endDateTime = TempEndDateTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "时间格式不正确！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("时间格式不正确！");
                 return;
             }
             if (startDateTime >= endDateTime)
             {
                 startDateTime = TempStartDateTime;
                 endDateTime = TempEndDateTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "开始时间必须早于结束时间！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("开始时间必须早于结束时间！");
                 return;
             }
             var timeSpan = endDateTime - startDateTime;
@@ -936,7 +936,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 startDateTime = TempStartDateTime;
                 endDateTime = TempEndDateTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "开始时间必须早于结束时间！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("开始时间必须早于结束时间！");
                 return;
             }
 
@@ -951,7 +951,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     startDateTime = TempStartDateTime;
                     endDateTime = TempEndDateTime;
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "您所指定时间段长度小于1小时，但“小时”时间精度，仅提供最近一个月范围内的数据查询，请调整时间段。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    UIHelper.ShowTips("您所指定时间段长度小于1小时，但“小时”时间精度，仅提供最近一个月范围内的数据查询，请调整时间段。");
                     return;
                 }
                 else
@@ -966,7 +966,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     startDateTime = TempStartDateTime;
                     endDateTime = TempEndDateTime;
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "您所指定时间段长度小于24小时，但“日”时间精度，仅提供最近一年范围内的数据查询，请调整时间段。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    UIHelper.ShowTips("您所指定时间段长度小于24小时，但“日”时间精度，仅提供最近一年范围内的数据查询，请调整时间段。");
                     return;
                 }
                 else
@@ -981,7 +981,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     startDateTime = TempStartDateTime;
                     endDateTime = TempEndDateTime;
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "您所指定时间段长度小于15天，但“半月”时间精度，仅提供最近两年范围内的数据查询，请调整时间段。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    UIHelper.ShowTips("您所指定时间段长度小于15天，但“半月”时间精度，仅提供最近两年范围内的数据查询，请调整时间段。");
                     return;
                 }
                 else
@@ -996,7 +996,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     startDateTime = TempStartDateTime;
                     endDateTime = TempEndDateTime;
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "您所指定时间段长度小于31天，但“月”时间精度，仅提供最近两年范围内的数据查询，请调整时间段。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    UIHelper.ShowTips("您所指定时间段长度小于31天，但“月”时间精度，仅提供最近两年范围内的数据查询，请调整时间段。");
                     return;
                 }
                 else
@@ -1011,7 +1011,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     startDateTime = TempStartDateTime;
                     endDateTime = TempEndDateTime;
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "您所指定时间段长度小于92天，但“季度”时间精度，仅提供最近五年范围内的数据查询，请调整时间段。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    UIHelper.ShowTips("您所指定时间段长度小于92天，但“季度”时间精度，仅提供最近五年范围内的数据查询，请调整时间段。");
                     return;
                 }
                 else
@@ -1026,7 +1026,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     startDateTime = TempStartDateTime;
                     endDateTime = TempEndDateTime;
-                    MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "您所指定时间段长度小于366天，但“年”时间精度，仅提供最近十年范围内的数据查询，请调整时间段。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    UIHelper.ShowTips("您所指定时间段长度小于366天，但“年”时间精度，仅提供最近十年范围内的数据查询，请调整时间段。");
                     return;
                 }
                 else
@@ -1039,7 +1039,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 startDateTime = TempStartDateTime;
                 endDateTime = TempEndDateTime;
-                MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "请缩小查询时间段长度。", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                UIHelper.ShowTips("请缩小查询时间段长度。");
                 return;
             }
             // The request is sent first and the wait for its reply runs on a thread-pool delegate.
@@ -1117,7 +1117,9 @@ namespace Zaltetec.Monitoring.View.ViewModel
         #endregion
 
         #region 趋势图右键菜单
-        private MenuItem menuitem = new MenuItem();
+        // WPF类型的成员按object保存，第一次用到时才建：测试在没有WPF程序集的Mono下运行，WPF类型的字段会使本类无法加载
+        private object menuitemObj;
+        private MenuItem menuitem { get { return (MenuItem)(menuitemObj ?? (menuitemObj = new MenuItem())); } set { menuitemObj = value; } }
         private void menuitem_Click(object sender, RoutedEventArgs e)
         {
             if (chartHistory.ToolTipEnabled == true)
@@ -1379,8 +1381,9 @@ namespace Zaltetec.Monitoring.View.ViewModel
         }
 
         #region 建立历史趋势图
-        Chart chartHistory = new Chart();
-        Grid grid = new Grid();
+        object chartHistoryObj, gridObj;
+        Chart chartHistory { get { return (Chart)(chartHistoryObj ?? (chartHistoryObj = new Chart())); } set { chartHistoryObj = value; } }
+        Grid grid { get { return (Grid)(gridObj ?? (gridObj = new Grid())); } set { gridObj = value; } }
         public void ClearHistoryChart()
         {
             grid.Children.Clear();

@@ -101,10 +101,15 @@ namespace Visifire.Charts
     /// <summary>The plot area of a chart; UpdateLayout re-lays out the chart it belongs to.</summary>
     public class PlotArea
     {
-        internal Chart Chart { get; set; }
+        private object _chart, _mouseLeave;
+        internal Chart Chart { get { return (Chart)_chart; } set { _chart = value; } }
 
         public event EventHandler<PlotAreaMouseEventArgs> MouseMove;
-        public event MouseEventHandler MouseLeave;
+        public event MouseEventHandler MouseLeave
+        {
+            add { _mouseLeave = (MouseEventHandler)_mouseLeave + value; }
+            remove { _mouseLeave = (MouseEventHandler)_mouseLeave - value; }
+        }
 
         public void UpdateLayout()
         {
@@ -118,7 +123,7 @@ namespace Visifire.Charts
 
         internal void RaiseMouseLeave(MouseEventArgs e)
         {
-            if (MouseLeave != null) MouseLeave(this, e);
+            if (_mouseLeave != null) ((MouseEventHandler)_mouseLeave)(this, e);
         }
     }
 
@@ -153,7 +158,12 @@ namespace Visifire.Charts
 
         /// <summary>Raised when the visible range of the axis is zoomed.</summary>
         public event EventHandler<AxisZoomEventArgs> OnZoom;
-        public event MouseButtonEventHandler MouseLeftButtonUp;
+        private object _mouseLeftButtonUp;
+        public event MouseButtonEventHandler MouseLeftButtonUp
+        {
+            add { _mouseLeftButtonUp = (MouseButtonEventHandler)_mouseLeftButtonUp + value; }
+            remove { _mouseLeftButtonUp = (MouseButtonEventHandler)_mouseLeftButtonUp - value; }
+        }
     }
 
     public class AxisLabels
@@ -196,13 +206,19 @@ namespace Visifire.Charts
         public string LabelText { get; set; }
         public bool? LightingEnabled { get; set; }
         public string PercentageFormatString { get; set; }
-        public Brush Color { get; set; }
-        public Brush BorderColor { get; set; }
-        public Thickness BorderThickness { get; set; }
+        // WPF-typed values are kept as object so the type loads where WPF is absent (tests under Mono).
+        private object _color, _borderColor, _borderThickness, _mouseLeftButtonUp;
+        public Brush Color { get { return (Brush)_color; } set { _color = value; } }
+        public Brush BorderColor { get { return (Brush)_borderColor; } set { _borderColor = value; } }
+        public Thickness BorderThickness { get { return _borderThickness == null ? default(Thickness) : (Thickness)_borderThickness; } set { _borderThickness = value; } }
         public double Opacity { get; set; }
 
         /// <summary>Raised with the clicked DataPoint as sender.</summary>
-        public event MouseButtonEventHandler MouseLeftButtonUp;
+        public event MouseButtonEventHandler MouseLeftButtonUp
+        {
+            add { _mouseLeftButtonUp = (MouseButtonEventHandler)_mouseLeftButtonUp + value; }
+            remove { _mouseLeftButtonUp = (MouseButtonEventHandler)_mouseLeftButtonUp - value; }
+        }
     }
 
     public class DataPoint
@@ -215,7 +231,8 @@ namespace Visifire.Charts
         public object XValue { get; set; }
         public double YValue { get; set; }
         public string AxisXLabel { get; set; }
-        public Brush Color { get; set; }
+        private object _color;
+        public Brush Color { get { return (Brush)_color; } set { _color = value; } }
         public bool? MarkerEnabled { get; set; }
         public bool? LabelEnabled { get; set; }
     }

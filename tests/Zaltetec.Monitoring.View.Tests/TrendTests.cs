@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Xunit;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.Server;
@@ -13,8 +14,7 @@ using Zaltetec.Monitoring.View.ViewModel;
 namespace Zaltetec.Monitoring.View.Tests
 {
     /// <summary>
-    /// 趋势图：AddTrendPoints的模型选通道，实时趋势(TrendModel2)建SQLite表，历史趋势查询(请求207)。
-    /// TrendView2Model有WPF类型的字段、图表序列有WPF画刷，Mono下都加载不了(采样入库也要加载TrendView2Model)，只走其下的步骤
+    /// 趋势图：AddTrendPoints的模型选通道，实时趋势(TrendView2Model/TrendModel2)存入SQLite并读回，历史趋势查询(请求207)
     /// </summary>
     [Collection("Server")]
     public class TrendTests
@@ -56,43 +56,59 @@ namespace Zaltetec.Monitoring.View.Tests
         }
 
         /// <summary>
-        /// 表的列名，表不存在时为空
+        /// 对test.db3的一个查询的结果
         /// </summary>
-        private static List<string> Columns(string table)
+        private static object Scalar(string sql)
         {
-            List<string> cols = new List<string>();
             using (SQLiteConnection cn = new SQLiteConnection("Data Source=test.db3"))
-            using (SQLiteCommand cd = new SQLiteCommand("PRAGMA table_info([" + table + "])", cn))
+            using (SQLiteCommand cd = new SQLiteCommand(sql, cn))
             {
                 cn.Open();
-                using (SQLiteDataReader dr = cd.ExecuteReader())
-                {
-                    while (dr.Read())
-                    {
-                        cols.Add((string)dr["name"]);
-                    }
-                }
+                return cd.ExecuteScalar();
             }
-            return cols;
         }
 
+        /// <summary>
+        /// 实时趋势两个通道：播放每3秒存一行(未开趋势图2时不建TempTable2)；暂停后停止、向左翻页都从库中读回这些行。
+        /// Mono下没有调度循环，图表序列只由读库填入
+        /// </summary>
         [Fact]
-        public void PlayMakesAColumnPerChannelAndTable2OnlyWithChart2()
+        public void RealtimeTrendRecordsSamplesAndStopAndPagingReadThemBack()
         {
-            TrendModel2 model = new TrendModel2(null);
-            // Points1/Points2的设置器另在WPF调度器上建图表序列(Mono没有)，通道直接放入
-            BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
-            typeof(TrendModel2).GetField("points1", f).SetValue(model, new List<TrendPoint> { new TrendPoint(), new TrendPoint() });
-            typeof(TrendModel2).GetField("points2", f).SetValue(model, new List<TrendPoint> { new TrendPoint() });
-            model.Chart2Enable = true;
-            model.PrepareDatabase();
-            Assert.Equal(new[] { "time", "Point0", "Point1" }, Columns("TempTable1"));
-            Assert.Equal(new[] { "time", "Point0" }, Columns("TempTable2"));
+            TrendView2Model vm = TrendView2Model.Instance;
+            vm.Pointlist1 = Pick(0, 4);
+            vm.OnPlay(null);
+            Thread.Sleep(500);
+            long rows = (long)Scalar("SELECT count(*) FROM TempTable1");
+            Thread.Sleep(6500);
+            Assert.True((long)Scalar("SELECT count(*) FROM TempTable1") >= rows + 2);
+            Assert.Null(Scalar("SELECT name FROM sqlite_master WHERE name='TempTable2'"));
 
-            model.Chart2Enable = false;
-            model.PrepareDatabase();
-            Assert.Equal(3, Columns("TempTable1").Count);
-            Assert.Empty(Columns("TempTable2"));
+            vm.PauseCmd.Execute(null);
+            vm.OnStop(null);
+            var series = (List<Visifire.Charts.DataSeries>)typeof(TrendModel2).GetProperty("DataSeriesReal1").GetValue(typeof(TrendView2Model).GetField("trendmode", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm));
+            rows = (long)Scalar("SELECT count(*) FROM TempTable1");
+            Assert.Equal(2, series.Count);
+            Assert.All(series, ds => Assert.Equal(rows, ds.DataPoints.Count));
+            Assert.Equal(vm.Endtime, series[0].DataPoints.Last().XValue);
+
+            vm.LeftCmd.Execute(null);
+            Assert.All(series, ds => Assert.Equal(rows, ds.DataPoints.Count));
+            Assert.Equal(TrendModel2.GetDouble(Scalar("SELECT Point1 FROM TempTable1 ORDER BY time LIMIT 1")), series[1].DataPoints[0].YValue);
+        }
+
+        /// <summary>
+        /// 历史趋势没有选通道时不查询(实时趋势的同一检查只在视图的playbutton_Click里，Mono下不能运行)
+        /// </summary>
+        [Fact]
+        public void HistoryQueryWithoutChannelsIsRefused()
+        {
+            ConnectError error;
+            Assert.True(ServerFixture.Login("admin", "admin123", out error));
+            TrendView2Model vm = TrendView2Model.Instance;
+            vm.HistoryPointlist = new List<TrendPoint>();
+            vm.AfreshQuery(DateTime.Now.AddHours(-6), DateTime.Now);
+            Assert.False(vm.IsBusy);
         }
 
         [Fact]
