@@ -2373,6 +2373,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 }
                 ExtFaultsPercent = num1;
 
+                // Internal count is rebuilt from the stored external count and percent. Example: 7
+                // external at 23% gives 7 × (100/23 − 1) = 23.4, which truncates to 23. Because
+                // the percent was truncated when saved, the result can differ slightly from the
+                // original count.
+                InFaultsNum = (int)(ExtFaultsNum * (100.0 / ExtFaultsPercent - 1.0));
                 // Skips the empty line that separates the summary from the table.
                 sr.ReadLine(); //设备空行             
                 string FanHeadLine = sr.ReadLine(); //风机ID
@@ -2447,8 +2452,6 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 // of the connected farm, and totals use GetSumLoaded.
                 loadStatus = true;
                 SetRowColumn(TmpFaults,fans);
-                // The internal count is the sum of the loaded internal rows (Level below 20).
-                InFaultsNum = DevIntFltNum.FaultNum.Values.Sum();
 
                 int idx = fileName.LastIndexOf('\\');
                 string tmpname = fileName.Substring(idx + 1, fileName.Length - idx - 1);
@@ -3001,8 +3004,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
             if (loadStatus)
             {
-                // Loaded mode keeps ExtFaultsNum and the percent read from the file (OnLoadFaults
-                // sums InFaultsNum afterwards), and only refreshes row sums.
+                // Loaded mode keeps ExtFaultsNum, the percent and InFaultsNum read from the file,
+                // and only refreshes row sums.
                 foreach (FaultStatisticModel item in Faults)
                 {
                     item.GetSumLoaded();

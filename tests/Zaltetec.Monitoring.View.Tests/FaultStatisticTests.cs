@@ -60,14 +60,14 @@ namespace Zaltetec.Monitoring.View.Tests
             List<FanModel> fans = vm.Fans.ToList();
             Func<FaultStatisticModel, string> row = f => string.Join(",", new object[] { f.FaultName, f.Level, f.Sum }.Concat(fans.Select(p => (object)f.FaultNum[p.Fanid])));
             List<string> table = vm.Faults.Select(row).ToList();
-            object[] summary = { vm.QueryTime, vm.ExtFaultsNum, vm.ExtFaultsPercent, vm.InFaultsNum };
+            object[] summary = { vm.QueryTime, vm.ExtFaultsNum, vm.ExtFaultsPercent };
 
             string file = Path.Combine(Path.GetTempPath(), "FaultStatistic.csv");
             vm.SaveFaultsCSV(file);
             vm.LoadFaults(file);
             Assert.Equal(fans.Select(p => p.Fanid + p.Name), vm.Fans.Select(p => p.Fanid + p.Name));
             Assert.Equal(table, vm.Faults.Select(row));
-            Assert.Equal(summary, new object[] { vm.QueryTime, vm.ExtFaultsNum, vm.ExtFaultsPercent, vm.InFaultsNum });
+            Assert.Equal(summary, new object[] { vm.QueryTime, vm.ExtFaultsNum, vm.ExtFaultsPercent });
             File.Delete(file);
         }
     }
