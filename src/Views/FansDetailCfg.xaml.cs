@@ -188,10 +188,7 @@ namespace Zaltetec.Monitoring.View.Views
 
                 try
                 {
-                    uint msgidx = (uint)vm.SendWFName();
-                    Func<uint, bool> d = new Func<uint, bool>(CldTcpProvider.Instance.SearchRespInList);
-                    vm.IsBusy = true;
-                    d.BeginInvoke(msgidx, new AsyncCallback(EditWFComplete), msgidx);
+                    BeginEditWFName(vm);
                 }
                 catch (Exception ex)
                 {
@@ -265,10 +262,7 @@ namespace Zaltetec.Monitoring.View.Views
                     settype = 2;
                     try
                     {
-                        uint msgidx = (uint)vm.SendWFName();
-                        Func<uint, bool> d = new Func<uint, bool>(CldTcpProvider.Instance.SearchRespInList);
-                        vm.IsBusy = true;
-                        d.BeginInvoke(msgidx, new AsyncCallback(EditWFComplete), msgidx);
+                        BeginEditWFName(vm);
                     }
                     catch (Exception ex)
                     {
@@ -297,6 +291,17 @@ namespace Zaltetec.Monitoring.View.Views
                 MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "当前配置与服务器一致！", "提示",
                                                             MessageBoxButton.OK, MessageBoxImage.Asterisk);
             }
+        }
+
+        /// <summary>
+        /// 发送场站名称，应答在EditWFComplete中处理
+        /// </summary>
+        private void BeginEditWFName(FansDetailCfgViewModel vm)
+        {
+            uint msgidx = (uint)vm.SendWFName();
+            Func<uint, bool> d = new Func<uint, bool>(CldTcpProvider.Instance.SearchRespInList);
+            vm.IsBusy = true;
+            d.BeginInvoke(msgidx, new AsyncCallback(EditWFComplete), msgidx);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Model;
@@ -17,21 +16,13 @@ namespace Zaltetec.Monitoring.View.Tests
     [Collection("Server")]
     public class DiagnosisTests
     {
-        private static void Wait(Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++)
-            {
-                Thread.Sleep(100);
-            }
-        }
-
         private static void Query(IntelligentDiagnosisViewModel vm)
         {
             var before = vm.Files;
             // 没有WPF应用程序时应答在应答线程上处理，可能早于OnQuery发送后的置忙，忙标志就不再清除
             vm.IsBusy = false;
             vm.QuerryCmd.Execute(null);
-            Wait(() => vm.Files != before);
+            ServerFixture.Wait(() => vm.Files != before);
         }
 
         [Fact]
@@ -61,7 +52,7 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.SelectedFile = file;
             vm.DiagnosisCmd.Execute(null);
             DiagnosisDetailsWindowViewModel details = DiagnosisDetailsWindowViewModel.Instance;
-            Wait(() => details.IntllgntDgnssFile != null && details.IntllgntDgnssFile.FileID == file.FileID && file.CheckFlag == 1);
+            ServerFixture.Wait(() => details.IntllgntDgnssFile != null && details.IntllgntDgnssFile.FileID == file.FileID && file.CheckFlag == 1);
             Assert.Equal(file.DgnssAbstract, details.TitleStr);
             Assert.Equal("        " + vm.DiagnosisTable[file.ResultID1].detail, details.AnalyseStr);
             Assert.Equal(file.FanName, details.DeviceName);
@@ -69,13 +60,13 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.False(details.IsHandled);
             // 事件日志：故障前后10分钟的事件，故障时刻的事件被标出
             details.GetEventLog();
-            Wait(() => details.Alarms.Count > 0);
+            ServerFixture.Wait(() => details.Alarms.Count > 0);
             Assert.Equal(details.Displayalarms.First(a => a.FaultTimeFlag).Index, details.FaultTimeIndex);
 
             details.IsResultRight = 1;
             details.FeedbackStr = "诊断准确";
             details.CommitCmd.Execute(null);
-            Wait(() => details.IsHandled);
+            ServerFixture.Wait(() => details.IsHandled);
             Assert.True(details.IsHandled);
             Query(vm);
             Assert.Equal("已处理", vm.Files.Single(f => f.FileID == file.FileID).FileState);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.Utility;
@@ -33,14 +32,6 @@ namespace Zaltetec.Monitoring.View.Tests
             range = start.ToString("yyyy-MM-dd HH:mm") + " 到 " + end.ToString("yyyy-MM-dd HH:mm");
         }
 
-        private static void Wait(Func<bool> done)
-        {
-            for (int i = 0; i < 100 && !done(); i++)
-            {
-                Thread.Sleep(100);
-            }
-        }
-
         private static T Reply<T>(int msgindex)
         {
             Assert.True(CldTcpProvider.Instance.SearchRespInList((uint)msgindex));
@@ -57,7 +48,7 @@ namespace Zaltetec.Monitoring.View.Tests
             EventDataViewModel vm = new EventDataViewModel(TcpProvider.Instance);
             List<AlarmModel> before = vm.Alarms;
             vm.QueryFirstTime();
-            Wait(() => vm.Alarms != before);
+            ServerFixture.Wait(() => vm.Alarms != before);
             return vm;
         }
 
@@ -74,7 +65,7 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.OnUserDefine(range);
             List<AlarmModel> before = vm.Alarms;
             vm.OnQuery(null);
-            Wait(() => vm.Alarms != before);
+            ServerFixture.Wait(() => vm.Alarms != before);
 
             var server = Reply<HWNTP_GET_EVENLOG_RESPONSE>(CldTcpProvider.Instance.SendGetEventsMsg(start, end, fan.Fanid, 0, TcpProvider.Instance.WindFieldID, 5001));
             Assert.NotEmpty(vm.Alarms);
@@ -116,7 +107,7 @@ namespace Zaltetec.Monitoring.View.Tests
             {
                 List<AlarmModel> before = vm.Alarms;
                 vm.OnQuery(null);
-                Wait(() => vm.Alarms != before);
+                ServerFixture.Wait(() => vm.Alarms != before);
                 Assert.NotSame(before, vm.Alarms);
                 Assert.Empty(vm.Alarms);
                 Assert.False(vm.ComFail || vm.QuerryFail);
@@ -138,7 +129,7 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.OnUserDefine(range);
             var before = vm.Files;
             vm.OnQuery(null);
-            Wait(() => vm.Files != before);
+            ServerFixture.Wait(() => vm.Files != before);
 
             var server = Reply<HWNTP_GET_FAULTOSC_LIST_RESPONSE>(CldTcpProvider.Instance.SendGetFileListMsg(start, end, fan.Fanid, 1, TcpProvider.Instance.WindFieldID, 5001));
             Assert.NotEmpty(vm.Files);
@@ -146,7 +137,7 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.All(vm.Files, f => Assert.True(f.FanID == fan.Fanid && f.FileType == "故障录波"));
 
             // 测试宿主目录旁没有协议目录(FanModel.SetPoints)：按设备的协议(实时数据带来)建立点表
-            Wait(() => fan.ProtocolVer != -1);
+            ServerFixture.Wait(() => fan.ProtocolVer != -1);
             stFanType type = new stFanType { FanType = fan.FanType, ProtocolVer = fan.ProtocolVer };
             bool added = !FanModel.ParaListDic.ContainsKey(type);
             if (added)
@@ -159,7 +150,7 @@ namespace Zaltetec.Monitoring.View.Tests
                 File.Delete(wave.DataFileName);
                 vm.SelectedFile = wave;
                 vm.WaveAnalysisCmd.Execute(null);
-                Wait(() => wave.FileName != null);
+                ServerFixture.Wait(() => wave.FileName != null);
                 var data = Reply<HWNTP_GET_FAULTOSC_DATA_RESPONSE>(CldTcpProvider.Instance.SendGetFileDataMsg(wave.FileID, TcpProvider.Instance.WindFieldID));
                 Assert.Equal(data.aucWaveData, File.ReadAllBytes(wave.DataFileName));
             }
@@ -186,7 +177,7 @@ namespace Zaltetec.Monitoring.View.Tests
             // 服务器上没有的文件
             vm.SelectedFile = new FileListModel { FanID = 1, FileID = 15 };
             vm.WaveAnalysisCmd.Execute(null);
-            Wait(() => vm.FileComFail);
+            ServerFixture.Wait(() => vm.FileComFail);
             Assert.True(vm.FileComFail);
             Assert.Equal("文件下载失败", vm.FileFailReason);
         }

@@ -38,6 +38,17 @@ namespace Zaltetec.Monitoring.View.Tests
         }
 
         /// <summary>
+        /// 等待应答处理完成，至多10秒
+        /// </summary>
+        public static void Wait(Func<bool> done)
+        {
+            for (int i = 0; i < 100 && !done(); i++)
+            {
+                Thread.Sleep(100);
+            }
+        }
+
+        /// <summary>
         /// 登录窗口的登录步骤(LoginWindow.hopeCloud_Login)
         /// </summary>
         public static bool Login(string account, string password, out ConnectError error)
