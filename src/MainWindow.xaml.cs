@@ -359,18 +359,5 @@ namespace Zaltetec.Monitoring.View
             userview.Owner = this;
             userview.ShowDialog();
         }
-
-        /// <summary>
-        /// 注销：重新启动程序回到登录界面；本程序随主窗口关闭而退出，登录窗口随后通知服务器注销
-        /// </summary>
-        private void btn_Logout(object sender, RoutedEventArgs e)
-        {
-            popCurrUser.IsOpen = false;
-            if (MainWindowViewModel.ShowMessageBox(this, "确定要注销当前用户吗？", "请确认", MessageBoxButton.YesNo, MessageBoxImage.Question, false) == true)
-            {
-                Process.Start(System.Reflection.Assembly.GetEntryAssembly().Location);
-                this.CloseAll();
-            }
-        }
     }
 }

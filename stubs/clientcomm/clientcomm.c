@@ -9,7 +9,7 @@
  * server hands every received frame to the handler registered for that server.
  */
 #ifdef _WIN32
-/* Windows: MinGW-w64 gcc (winpthreads), gcc -shared -O2 -static -pthread -o clientcomm.dll clientcomm.c -lws2_32 */
+/* Windows (32-bit, as the program runs there): i686-w64-mingw32-gcc -shared -O2 -static -pthread -Wl,--exclude-libs,ALL -o clientcomm.dll clientcomm.c -lws2_32 */
 #include <winsock2.h>
 #include <ws2tcpip.h>
 #define close closesocket
@@ -86,7 +86,11 @@ static void *reader(void *a)
 static int open_server(server_t *s)
 {
     struct sockaddr_in addr;
+#ifdef _WIN32
+    DWORD tv = 3000; /* Winsock takes the send timeout in milliseconds */
+#else
     struct timeval tv = { 3, 0 };
+#endif
     pthread_t t;
     if (s->fd >= 0) shutdown(s->fd, SHUT_RDWR);
     s->fd = -1;
@@ -101,7 +105,7 @@ static int open_server(server_t *s)
     if (inet_pton(AF_INET, s->ip, &addr.sin_addr) != 1) return -1;
     int fd = socket(AF_INET, SOCK_STREAM, 0);
     if (fd < 0) return -1;
-    setsockopt(fd, SOL_SOCKET, SO_SNDTIMEO, &tv, sizeof tv);
+    setsockopt(fd, SOL_SOCKET, SO_SNDTIMEO, (const char *)&tv, sizeof tv);
     if (connect(fd, (struct sockaddr *)&addr, sizeof addr) != 0) { close(fd); return -1; }
     reader_arg *arg = malloc(sizeof *arg);
     arg->s = s;
