@@ -199,11 +199,6 @@ namespace Zaltetec.Monitoring.View
         private void hopeCloud_Login(object sender, RoutedEventArgs e)
         {
                 string account = txtCldPhoneNum.Text.Trim(), password = pbCldPassword.Password;
-                if (account.Length == 0 || password.Length == 0)
-                {
-                    MainWindowViewModel.ShowMessageBox(this, "请输入账户和密码！", "提示", MessageBoxButton.OK, MessageBoxImage.Warning);
-                    return;
-                }
                 this.Cursor = Cursors.Wait;
 
                 var currentModel = MainWindowViewModel.Instance;
@@ -265,10 +260,28 @@ namespace Zaltetec.Monitoring.View
         /// <param name="e"></param>
         private void hopeCloud_Register(object sender, RoutedEventArgs e)
         {
+            if (pbCldRegisterPassword.Password != pbCldRegisterConfirmpw.Password)
+            {
+                MainWindowViewModel.ShowMessageBox(this, "两次输入的密码不一致！", "注册", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+            this.Cursor = Cursors.Wait;
+            string reason = CldTcpProvider.Instance.Register(txtCldRegisterUserName.Text.Trim(), pbCldRegisterPassword.Password, Util.ConfigMgr.GetAppSetting("ServerIP"), txtCldRegisterPhoneNum.Text.Trim());
+            this.Cursor = Cursors.Arrow;
+            MainWindowViewModel.ShowMessageBox(this, reason, "注册", MessageBoxButton.OK, MessageBoxImage.Information);
         }
 
+        /// <summary>
+        /// 设置服务器地址：登录使用ServerIP配置，分析程序使用hopeInsight\CommCfg.xml
+        /// </summary>
         private void Btn_Setting(object sender, RoutedEventArgs e)
         {
+            string ip = Microsoft.VisualBasic.Interaction.InputBox("服务器地址：", "设置", Util.ConfigMgr.GetAppSetting("ServerIP")).Trim();
+            if (ip.Length > 0)
+            {
+                Util.ConfigMgr.SetAppSetting("ServerIP", ip);
+                SaveIPFromXML(ip);
+            }
         }
         private int GetVolOf(string drvID, ref int serialNo)
         {

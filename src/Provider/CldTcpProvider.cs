@@ -1418,6 +1418,22 @@ namespace Zaltetec.Monitoring.View.Provider
             GetFanInfo();
             return true;
         }
+
+        /// <summary>
+        /// 连接服务器并注册用户(本公司，无权限)，返回服务器应答的提示(见ErrorDic)
+        /// </summary>
+        public string Register(string user, string pwd, string Ip, string phonenum)
+        {
+            TestAssociateEx(1, new List<string> { Ip }, new List<int> { 60502 }, new List<int> { 0 });
+            uint identifycode = (uint)SendRegisterMsg(user, Encoding.UTF8.GetBytes(pwd), CompanyID, phonenum, string.Empty, new int[0], 0, 0);
+            if (identifycode == 0 || !SearchRespInList(identifycode))
+            {
+                return "连接服务器失败";
+            }
+            ST_HWNTP_NEW_NOTICE_MSG notice = ResponseList[identifycode].ResponseList[0] as ST_HWNTP_NEW_NOTICE_MSG;
+            string reason;
+            return ErrorDic.TryGetValue(notice.lNoticeReason, out reason) ? reason : ErrorDic[50];
+        }
         #endregion Helper
 
 

@@ -26,6 +26,18 @@ namespace Zaltetec.Monitoring.View.Tests
         }
 
         [Fact]
+        public void NewPhoneNumberRegistersAndLogsInOnlyOnce()
+        {
+            string ip = Util.ConfigMgr.GetAppSetting("ServerIP");
+            Assert.Equal("注册成功,审核通过", CldTcpProvider.Instance.Register("张三", "zs123", ip, "13800000001"));
+            Assert.Equal("手机号已经注册", CldTcpProvider.Instance.Register("李四", "ls123", ip, "13800000001"));
+
+            ConnectError error;
+            Assert.True(ServerFixture.Login("13800000001", "zs123", out error));
+            Assert.True(ServerFixture.Login("admin", "admin123", out error));
+        }
+
+        [Fact]
         public void LiveDataChangesStatusAndValuesOfFans()
         {
             ConnectError error;
