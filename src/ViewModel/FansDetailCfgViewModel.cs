@@ -1,8 +1,10 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net;
 using System.Text;
+using System.Xml.Linq;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;
@@ -115,7 +117,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
         }
 
         /// <summary>
-        /// 设置成功后界面上的配置成为基准
+        /// 设置成功后界面上的配置成为基准，并保存到本地
         /// </summary>
         public void SaveCfg()
         {
@@ -131,6 +133,41 @@ namespace Zaltetec.Monitoring.View.ViewModel
         public void SaveWFName()
         {
             savedWFName = WFName;
+            SaveLocalCfg();
+        }
+
+        /// <summary>
+        /// 把基准配置、场站名称和配置版本写入本地的AdapterConfig.xml，下次启动时从中读取
+        /// </summary>
+        private void SaveLocalCfg()
+        {
+            try
+            {
+                string path = System.Windows.Forms.Application.StartupPath + "\\AdapterConfig.xml";
+                XDocument xdoc = XDocument.Load(path);
+                XElement root = xdoc.Descendants("params").ElementAt(0);
+                root.SetAttributeValue("Version", TcpProvider.Instance.LoaclAdapterCfgVersion);
+                root.SetAttributeValue("WFname", savedWFName);
+                foreach (FansDetailCfgModel cfg in savedCfg)
+                {
+                    XElement param = root.Elements("param").FirstOrDefault(p => p.Attribute("invid").Value == cfg.Number);
+                    if (param == null)
+                    {
+                        // 本地没有的设备：型号和协议未知，读取时按-1
+                        param = new XElement("param", new XAttribute("invid", cfg.Number), new XAttribute("DeviceModel", -1), new XAttribute("MntrProtocal", -1));
+                        root.Add(param);
+                    }
+                    param.SetAttributeValue("name", cfg.Name);
+                    param.SetAttributeValue("Enabled", cfg.IsEnable ? 1 : 0);
+                    param.SetAttributeValue("ip", cfg.IpAddr.Trim());
+                }
+                xdoc.Save(path);
+            }
+            catch (Exception ex)
+            {
+                Zaltetec.Monitoring.Log.SingletonLogger.Instance.Fatal(ex.Message);
+                Zaltetec.Monitoring.Log.SingletonLogger.Instance.Debug(ex.StackTrace);
+            }
         }
 
         /// <summary>

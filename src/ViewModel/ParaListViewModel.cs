@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using Zaltetec.Monitoring.View.Model;
 using Zaltetec.Monitoring.View.Provider;
@@ -70,19 +71,32 @@ namespace Zaltetec.Monitoring.View.ViewModel
         }
 
         /// <summary>
-        /// 按状态过滤后的风机。始终是同一个集合，重新填充时表格的列不会重建
+        /// 按状态过滤后的风机。始终是同一个集合，重新填充时表格的列不会重建；风机状态变化时重新过滤
         /// </summary>
         public ObservableCollection<FanModel> Fans
         {
             get
             {
                 this.fans.Clear();
-                foreach (FanModel fan in TcpProvider.Instance.Fans.Where(f => f.IsVisible(this.selectedDisplayMode)))
+                foreach (FanModel fan in TcpProvider.Instance.Fans)
                 {
-                    this.fans.Add(fan);
+                    fan.PropertyChanged -= this.Fan_PropertyChanged;
+                    fan.PropertyChanged += this.Fan_PropertyChanged;
+                    if (fan.IsVisible(this.selectedDisplayMode))
+                    {
+                        this.fans.Add(fan);
+                    }
                 }
 
                 return this.fans;
+            }
+        }
+
+        private void Fan_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "Status")
+            {
+                this.NotifyPropertyChanged(() => this.Fans);
             }
         }
 

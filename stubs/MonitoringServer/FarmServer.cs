@@ -541,7 +541,7 @@ namespace Zaltetec.Monitoring.Server
             Wire.WriteList(w, new short[] { (short)(60 + e.Id % 35), 0, 0, 0 }, w.Write);
             Wire.WriteList(w, new[] { 1, 5, 0, 4 }.Select(p => (short)(int)farm.Value(e.Dev, p, at)).ToList(), w.Write);
             Wire.WriteList(w, new[] { 1, 2, 3 }.Select(s => e.Kind == 0 && s == e.Source ? e.Id : 0).ToList(), w.Write);
-            Wire.WriteList(w, new int[3], w.Write);
+            Wire.WriteList(w, new[] { e.Kind == 0 ? e.Id : 0, 0, 0 }, w.Write);
             w.Write(e.Id);
             w.Write(farm.SaveTime(e) + off);
             w.Write(e.Start + off);

@@ -65,6 +65,8 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.Equal(4, TcpProvider.Instance.Fans.Count);
             Assert.True(statusChanged);
             Assert.True(valueChanged);
+            // 每台设备有自己的点(程序按本地配置建设备，按协议文件夹建点)
+            Assert.NotEqual(TcpProvider.Instance.Fans[0].Points[0].UIntValue, TcpProvider.Instance.Fans[1].Points[0].UIntValue);
         }
     }
 }

@@ -41,6 +41,12 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.Equal("2#改名", vm.FansDetailData[1].Name);
             Assert.Equal(0, vm.IsCfgChanged());
 
+            // 程序下次启动时从本地配置读取设备名称和配置版本
+            var restarted = new TcpProvider();
+            Assert.Equal("2#改名", restarted.AdapterConfigs.Single(a => a.nConvID == 2).cConvName);
+            Assert.Equal(TcpProvider.Instance.LoaclAdapterCfgVersion, restarted.LoaclAdapterCfgVersion);
+            Assert.Equal(vm.WFName, restarted.PlantName);
+
             vm.FansDetailData[1].Name = old;
             Assert.True(vm.SendChangedToServer());
             vm.SaveCfg();

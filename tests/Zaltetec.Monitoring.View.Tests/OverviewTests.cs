@@ -98,6 +98,12 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.SelectedDisplayMode = DisplayMode.Normal;
             Assert.Same(all, vm.Fans);
             Assert.All(vm.Fans, f => Assert.True(f.IsVisible(DisplayMode.Normal)));
+
+            // 设备状态变化时表格重新过滤(替身服务器每秒变化状态)
+            bool refiltered = false;
+            vm.PropertyChanged += (s, e) => refiltered |= e.PropertyName == "Fans";
+            ServerFixture.Wait(() => refiltered);
+            Assert.True(refiltered);
         }
 
         [Fact]
@@ -119,17 +125,11 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.Equal(vm.Fans.Select(f => f.Fanid * 7.0), read.Select(c => c.Y));
         }
 
-        /// <summary>
-        /// 点表由服务器发来的定义生成；测试时程序目录(Application.StartupPath)是测试宿主的目录，其下没有协议文件夹，
-        /// 故先把该协议的点表放入FanModel的缓存
-        /// </summary>
         [Fact]
         public void RealtimeAlarmsListTheFaultsOfADeviceInFaultAndNoneAfterItsCommunicationFails()
         {
             LoginAndWait(() => TcpProvider.Instance.Fans.Any(f => f.ProtocolVer > 0));
             FanModel live = TcpProvider.Instance.Fans.First(f => f.ProtocolVer > 0);
-            var key = new stFanType { ProtocolVer = live.ProtocolVer, FanType = live.FanType };
-            FanModel.ParaListDic[key] = new ParaList(key);
             var fan = new FanModel { Fanid = 9, Name = "F9" };
             fan.SetPoints(live.ProtocolVer, live.FanType);
             fan.Status = FanSts.Alarm;

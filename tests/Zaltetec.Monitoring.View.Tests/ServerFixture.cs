@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -16,8 +17,17 @@ namespace Zaltetec.Monitoring.View.Tests
     {
         private readonly FarmServer server = new FarmServer(new Farm(1), AppDomain.CurrentDomain.BaseDirectory);
 
+        /// <summary>
+        /// 程序按Windows路径打开随程序发布的文件(StartupPath + "\\AdapterConfig.xml")，测试在MONO_IOMAP=all下运行，
+        /// 故这些文件也放在测试宿主的程序目录下
+        /// </summary>
+        private static readonly string adapterConfig = Path.Combine(System.Windows.Forms.Application.StartupPath, "AdapterConfig.xml");
+        private static readonly string protocolFolder = Path.Combine(System.Windows.Forms.Application.StartupPath, "hopeInsight");
+
         public ServerFixture()
         {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AdapterConfig.xml"), adapterConfig, true);
+            Directory.CreateDirectory(Path.Combine(protocolFolder, "Cfg/WindPower/DFIG/Protocol/001.000.000"));
             for (int i = 0; ; i++)
             {
                 try
@@ -35,6 +45,8 @@ namespace Zaltetec.Monitoring.View.Tests
         public void Dispose()
         {
             server.Stop();
+            File.Delete(adapterConfig);
+            Directory.Delete(protocolFolder, true);
         }
 
         /// <summary>
@@ -60,18 +72,7 @@ namespace Zaltetec.Monitoring.View.Tests
             TcpProvider.Instance.PresentServerType = ServerType.SingleDFIG;
             TcpProvider.Instance.ServerIp = Util.ConfigMgr.GetAppSetting("ServerIP");
             TcpProvider.Instance.Password = password;
-            if (!CldTcpProvider.Instance.Open(account, password, TcpProvider.Instance.ServerIp, account, out error) || !TcpProvider.Instance.Login_hopeView(0))
-            {
-                return false;
-            }
-            // 测试宿主下 Application.StartupPath 是SDK的测试宿主目录，找不到测试旁的 AdapterConfig.xml，
-            // 设备改用服务器上的适配器配置
-            if (TcpProvider.Instance.Allfans.Count == 0)
-            {
-                string plant;
-                TcpProvider.Instance.BuildFanModelList(TcpProvider.Instance.GetAdapterCfg(0, out plant));
-            }
-            return true;
+            return CldTcpProvider.Instance.Open(account, password, TcpProvider.Instance.ServerIp, account, out error) && TcpProvider.Instance.Login_hopeView(0);
         }
     }
 
