@@ -22,12 +22,12 @@ namespace Zaltetec.Monitoring.View.Tests
         /// 故这些文件也放在测试宿主的程序目录下
         /// </summary>
         private static readonly string adapterConfig = Path.Combine(System.Windows.Forms.Application.StartupPath, "AdapterConfig.xml");
-        private static readonly string protocolFolder = Path.Combine(System.Windows.Forms.Application.StartupPath, "hopeInsight");
+        private static readonly string hopeInsightFolder = Path.Combine(System.Windows.Forms.Application.StartupPath, "hopeInsight");
 
         public ServerFixture()
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AdapterConfig.xml"), adapterConfig, true);
-            Directory.CreateDirectory(Path.Combine(protocolFolder, "Cfg/WindPower/DFIG/Protocol/001.000.000"));
+            Directory.CreateDirectory(Path.Combine(hopeInsightFolder, "Cfg/WindPower/DFIG/Protocol/001.000.000"));
             for (int i = 0; ; i++)
             {
                 try
@@ -46,7 +46,7 @@ namespace Zaltetec.Monitoring.View.Tests
         {
             server.Stop();
             File.Delete(adapterConfig);
-            Directory.Delete(protocolFolder, true);
+            Directory.Delete(hopeInsightFolder, true);
         }
 
         /// <summary>
