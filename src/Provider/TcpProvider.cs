@@ -2649,7 +2649,7 @@ namespace Zaltetec.Monitoring.View.Provider
                     break;
             }
             // CheckFlag is 1 only when the analysis file already exists locally.
-            if (Directory.Exists(model.FilePath))
+            if (Directory.Exists(model.AnalyticFilePath))
             {
                 var names = Directory.EnumerateFiles(model.AnalyticFilePath);
                 if (names.Contains(model.AnalyticFileName))

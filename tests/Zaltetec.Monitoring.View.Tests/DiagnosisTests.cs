@@ -70,8 +70,7 @@ namespace Zaltetec.Monitoring.View.Tests
             Assert.True(details.IsHandled);
             Query(vm);
             Assert.Equal("已处理", vm.Files.Single(f => f.FileID == file.FileID).FileState);
-            File.Delete(file.AnalyticFileName);
-            Directory.Delete(file.AnalyticFilePath, true);
+            Directory.Delete(file.FilePath, true);
         }
     }
 }
