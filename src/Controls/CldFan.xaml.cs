@@ -30,6 +30,7 @@ namespace Zaltetec.Monitoring.View.Controls
         public CldFan()
         {
             InitializeComponent();
+            this.Unloaded += UserControl_Unloaded;
         }
         /// <summary>
         /// 构造函数。
@@ -38,6 +39,7 @@ namespace Zaltetec.Monitoring.View.Controls
         public CldFan(CldPlant plant)
         {
             InitializeComponent();
+            this.Unloaded += UserControl_Unloaded;
             this.DataContext = plant;
             this.SetBinding(CldFan.StatusProperty, "Status");
             this.SetBinding(Canvas.TopProperty, "Y");
@@ -214,6 +216,20 @@ namespace Zaltetec.Monitoring.View.Controls
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             SetColor();
+        }
+
+        /// <summary>
+        /// 控件卸载时停止动画定时器，再次加载时由SetColor重新启动。
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (changepictimer != null)
+            {
+                changepictimer.Stop();
+                changepictimer = null;
+            }
         }
 
         /// <summary>
