@@ -28,6 +28,7 @@ namespace Zaltetec.Monitoring.View.Controls
             
             // The image binds against this control rather than an inherited DataContext.
             this.fanpic.DataContext = this;
+            this.Unloaded += UserControl_Unloaded;
 
         }
 
@@ -206,6 +207,19 @@ namespace Zaltetec.Monitoring.View.Controls
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             this.SetColor();
+        }
+
+        /// <summary>
+        /// Stops the animation while unloaded. Loaded calls SetColor again, which starts a new timer.
+        /// </summary>
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+            if (changepictimer != null)
+            {
+                changepictimer.Stop();
+                changepictimer.Tick -= timer_Tick;
+                changepictimer = null;
+            }
         }
         void timer_Tick(object sender, EventArgs e)
         {
