@@ -142,9 +142,9 @@ namespace Zaltetec.Monitoring.View.HWChannel
                     return result;
                 }
 
-                // Bit i maps to index i in all three lists, so each list needs an entry for every
-                // bit that is set.
-                if ((value & (1 << i)) != 0)
+                // Bit i maps to index i in all three lists; a set bit with no entry in any of
+                // them is skipped.
+                if ((value & (1 << i)) != 0 && i < bitdesc.Count && i < severities.Count && i < bitfilename.Count)
                 {
                     AlarmDetail detail = new AlarmDetail()
                     {
