@@ -118,7 +118,7 @@ namespace Zaltetec.Monitoring.View.HWChannel
         /// </summary>
         public static ParaPointBase CreateParaPoint(XElement element)
         {
-            // An unknown format, bin8 or bin32 leaves p null, so the InitBasic call below throws a
+            // An unknown format leaves p null, so the InitBasic call below throws a
             // NullReferenceException. Callers catch this per device group.
             ParaPointBase p = null;
             switch (element.Attribute("format").Value)
@@ -137,6 +137,7 @@ namespace Zaltetec.Monitoring.View.HWChannel
                 case "bin8"://bit8
                 case "bin32":
                     {
+                        p = new BinPoint();
                         break;
                     }
                 case "int":
