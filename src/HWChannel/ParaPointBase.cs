@@ -155,7 +155,7 @@ namespace Zaltetec.Monitoring.View.HWChannel
             set
             {
                 scale = value;
-                precision = (int)Math.Log10(scale);
+                precision = Math.Max(0, (int)Math.Log10(scale));
             }
         }
         protected int precision;
@@ -231,6 +231,10 @@ namespace Zaltetec.Monitoring.View.HWChannel
         {
             string format = string.Format("F{0}", precision);
             int v = (int)value;
+            if (Fan != null && (Fan.FanType >> 26) == 1 && (Fan.ProtocolVer >> 20) < 540)
+            {
+                v = (short)value;
+            }
             double result = v / Scale;
             return result;
         }
