@@ -140,6 +140,10 @@ namespace Zaltetec.Monitoring.View
             // The TCP link is closed before the window, because Close only hides this window.
             TcpProvider.Instance.Close();
             Close();
+            if (Owner == null)
+            {
+                Application.Current.Shutdown();
+            }
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)
@@ -345,10 +349,15 @@ namespace Zaltetec.Monitoring.View
                 }
                 return;
             }
+            else if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Tab ||
+                     e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Up || e.Key == Key.Down)
+            {
+                // 编辑和导航键
+                e.Handled = false;
+            }
             else
             {
-                // Every other key is swallowed, including Backspace and arrows, since only the
-                // listed keys pass.
+                // Every other key is swallowed, since only the listed keys pass.
                 e.Handled = true;
             }
         }
