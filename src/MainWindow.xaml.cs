@@ -140,7 +140,7 @@ namespace Zaltetec.Monitoring.View
             if (!GetLastInputInfo(ref vLastInputInfo)) return 0;
 
             //返回的是毫秒
-            return Environment.TickCount - (long)vLastInputInfo.dwTime;
+            return unchecked((uint)Environment.TickCount - vLastInputInfo.dwTime);
         }
         private DispatcherTimer AutoCloseTimer;
         #endregion
