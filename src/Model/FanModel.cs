@@ -100,6 +100,10 @@ namespace Zaltetec.Monitoring.View.Model
 
         private ObservableCollection<ParaPointBase> points;
 
+        private bool pointsLoaded = false;
+
+        private bool adapterPointsLoaded = false;
+
         /// <summary>
         /// Cleared when the adapter config folder for the requested version is missing. Nothing in
         /// this class sets it back to true.
@@ -172,7 +176,7 @@ namespace Zaltetec.Monitoring.View.Model
         /// </summary>
         private void InvaluePoints()
         {
-            if (Inialized)
+            if (Inialized && pointsLoaded && Points != null)
             {
                 foreach (ParaPointBase item in Points)
                 {
@@ -180,7 +184,7 @@ namespace Zaltetec.Monitoring.View.Model
                 }
             }
 
-            if (Inialized)
+            if (Inialized && adapterPointsLoaded && AdapterPoints != null)
             {
                 foreach (ParaPointBase item in AdapterPoints)
                 {
@@ -667,6 +671,7 @@ namespace Zaltetec.Monitoring.View.Model
                     // the derived lists.
                     Points = new ObservableCollection<ParaPointBase>(pointTmp);
 
+                    pointsLoaded = true;
                     Inialized = true;
                 }
             }
@@ -754,6 +759,7 @@ namespace Zaltetec.Monitoring.View.Model
                     }
                     AdapterPoints = new ObservableCollection<ParaPointBase>(pointTmp);
 
+                    adapterPointsLoaded = true;
                     Inialized = true;
 
                 }
