@@ -268,7 +268,7 @@ namespace Zaltetec.Monitoring.View.Model
                 }
                 else
                 {
-                    sb.Append(point);
+                    sb.Append(point.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
                 }
                 if (idxseries < DataSeriesReal.Count - 1)
                 {
@@ -360,7 +360,7 @@ namespace Zaltetec.Monitoring.View.Model
                                 DataPoint dp = new DataPoint()
                                 {
                                     AxisXLabel = xlabel,
-                                    YValue = GetDouble(reader[pointname], 0)
+                                    YValue = GetDouble(reader[pointname], double.NaN)
                                 };
                                 points[idx].Add(dp);
                             }
