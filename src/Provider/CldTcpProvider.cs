@@ -909,6 +909,7 @@ namespace Zaltetec.Monitoring.View.Provider
             }
         }
         public Dictionary<uint, ResponseStruct> ResponseList = new Dictionary<uint, ResponseStruct>();
+        private readonly object responseLock = new object();
         public bool SearchRespInList(uint uMsgIndex)
         {
             bool reval = false;
@@ -916,17 +917,20 @@ namespace Zaltetec.Monitoring.View.Provider
             // seconds at most before returning false.
             for (int i = 0; i < 20; i++)
             {
-                if (Instance.ResponseList.ContainsKey(uMsgIndex))
+                lock (Instance.responseLock)
                 {
-                    //这里增加两次过滤，两条消息一起回来时就不会存在滤波问题了
-                    if (Instance.ResponseList[uMsgIndex].ResponseList.Count == 1 && Instance.ResponseList[uMsgIndex].ResponseList[0] is Monitoring.Client.ST_HWNTP_NEW_NOTICE_MSG &&
-                        ((Instance.ResponseList[uMsgIndex].ResponseList[0] as Monitoring.Client.ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 2))
+                    if (Instance.ResponseList.ContainsKey(uMsgIndex))
                     {
-                        System.Threading.Thread.Sleep(300);
-                        continue;
+                        //这里增加两次过滤，两条消息一起回来时就不会存在滤波问题了
+                        if (Instance.ResponseList[uMsgIndex].ResponseList.Count == 1 && Instance.ResponseList[uMsgIndex].ResponseList[0] is Monitoring.Client.ST_HWNTP_NEW_NOTICE_MSG &&
+                            ((Instance.ResponseList[uMsgIndex].ResponseList[0] as Monitoring.Client.ST_HWNTP_NEW_NOTICE_MSG).nNoticeType == 2))
+                        {
+                            System.Threading.Monitor.Wait(Instance.responseLock, 300);
+                            continue;
+                        }
+                        reval = true;
+                        break;
                     }
-                    reval = true;
-                    break;
                 }
                 System.Threading.Thread.Sleep(300);
             }
@@ -935,6 +939,7 @@ namespace Zaltetec.Monitoring.View.Provider
         }
 
         public Dictionary<uint, ResponseStruct> CldResponseList = new Dictionary<uint, ResponseStruct>();
+        private readonly object cldResponseLock = new object();
         public Dictionary<uint, Monitoring.Client.IGetBuffer> CldRequestList = new Dictionary<uint, IGetBuffer>();
 
         public bool SearchRespInCldList(uint uMsgIndex)
@@ -944,10 +949,13 @@ namespace Zaltetec.Monitoring.View.Provider
             // with no notice filtering.
             for (int i = 0; i < 20; i++)
             {
-                if (Instance.CldResponseList.ContainsKey(uMsgIndex))
+                lock (Instance.cldResponseLock)
                 {
-                    reval = true;
-                    break;
+                    if (Instance.CldResponseList.ContainsKey(uMsgIndex))
+                    {
+                        reval = true;
+                        break;
+                    }
                 }
                 System.Threading.Thread.Sleep(300);
             }
@@ -1147,24 +1155,27 @@ namespace Zaltetec.Monitoring.View.Provider
                 }
                 // Several replies can share one identify code; they are appended in arrival order
                 // under that code.
-                if (ResponseList.ContainsKey(ulIdentifyCode))
+                lock (responseLock)
                 {
-                    ResponseList[ulIdentifyCode].ResponseList.Add(response);
-                }
-                else
-                {
-                    Monitoring.Client.ResponseStruct rs = new Monitoring.Client.ResponseStruct();
-                    rs.Index = ulIdentifyCode;
-                    rs.ResponseList.Add(response);
-                    ResponseList.Add(ulIdentifyCode, rs);
-                }
-                if (ResponseList.Count > 100)
-                {
-                    // When more than 100 ids are held, the entries after the first 50 in
-                    // enumeration order are kept, so 101 entries become 51. The dictionary is
-                    // replaced rather than edited in place, so any reference to the old
-                    // ResponseList no longer sees new replies.
-                    ResponseList = ResponseList.Skip(50).ToDictionary(o => o.Key, o => o.Value);
+                    if (ResponseList.ContainsKey(ulIdentifyCode))
+                    {
+                        ResponseList[ulIdentifyCode].ResponseList.Add(response);
+                    }
+                    else
+                    {
+                        Monitoring.Client.ResponseStruct rs = new Monitoring.Client.ResponseStruct();
+                        rs.Index = ulIdentifyCode;
+                        rs.ResponseList.Add(response);
+                        ResponseList.Add(ulIdentifyCode, rs);
+                    }
+                    if (ResponseList.Count > 100)
+                    {
+                        // When more than 100 ids are held, the entries after the first 50 in
+                        // enumeration order are kept, so 101 entries become 51. The dictionary is
+                        // replaced rather than edited in place, so any reference to the old
+                        // ResponseList no longer sees new replies.
+                        ResponseList = ResponseList.Skip(50).ToDictionary(o => o.Key, o => o.Value);
+                    }
                 }
 
                 return 0;
@@ -1209,22 +1220,25 @@ namespace Zaltetec.Monitoring.View.Provider
                 {
                     response.Read(reader);
                 }
-                if (CldResponseList.ContainsKey(ulIdentifyCode))
+                lock (cldResponseLock)
                 {
-                    CldResponseList[ulIdentifyCode].ResponseList.Add(response);
-                }
-                else
-                {
-                    Monitoring.Client.ResponseStruct rs = new Monitoring.Client.ResponseStruct();
-                    rs.Index = ulIdentifyCode;
-                    rs.ResponseList.Add(response);
-                    CldResponseList.Add(ulIdentifyCode, rs);
-                }
-                if (CldResponseList.Count > 100)
-                {
-                    // Same trimming as the local table: above 100 ids, the first 50 in enumeration
-                    // order are dropped and CldResponseList becomes a new dictionary.
-                    CldResponseList = CldResponseList.Skip(50).ToDictionary(o => o.Key, o => o.Value);
+                    if (CldResponseList.ContainsKey(ulIdentifyCode))
+                    {
+                        CldResponseList[ulIdentifyCode].ResponseList.Add(response);
+                    }
+                    else
+                    {
+                        Monitoring.Client.ResponseStruct rs = new Monitoring.Client.ResponseStruct();
+                        rs.Index = ulIdentifyCode;
+                        rs.ResponseList.Add(response);
+                        CldResponseList.Add(ulIdentifyCode, rs);
+                    }
+                    if (CldResponseList.Count > 100)
+                    {
+                        // Same trimming as the local table: above 100 ids, the first 50 in enumeration
+                        // order are dropped and CldResponseList becomes a new dictionary.
+                        CldResponseList = CldResponseList.Skip(50).ToDictionary(o => o.Key, o => o.Value);
+                    }
                 }
 
                 return 0;
