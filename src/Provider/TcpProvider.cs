@@ -1102,6 +1102,8 @@ namespace Zaltetec.Monitoring.View.Provider
                         tmpfan.IpAddrStr = cfg.IpAddr.ToString();
                     }
                 }
+                IEnumerable<FanModel> visiblefans = allfans.Where(fm => fm.IsEnbaled);
+                this.Fans = new ObservableCollection<FanModel>(visiblefans);
                 OnPropertyChanged(new PropertyChangedEventArgs("Fans"));
 
             }            
@@ -1539,8 +1541,9 @@ namespace Zaltetec.Monitoring.View.Provider
                         catch
                         {
                             // An unreadable fanslist leaves the field null, so the next read tries
-                            // the file again; callers see null for this read.
+                            // the file again; callers get an empty list for this read.
                             fanXYConfigs = null;
+                            return new List<FanXYCfg>();
                         }                        
                     }
                     else
