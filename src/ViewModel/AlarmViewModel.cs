@@ -340,14 +340,15 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 return;
             }
 
-            for (int i = 0; i < Alarms.Count; ++i)
+            List<AlarmModel> alarmList = Alarms;
+            for (int i = 0; i < alarmList.Count; ++i)
             {
                 // Stops at the first null entry, so nothing after it is shown.
-                if (Alarms[i] == null)
+                if (alarmList[i] == null)
                 {
                     break;
                 }
-                DispAlarms.Add(Alarms[i]);
+                DispAlarms.Add(alarmList[i]);
             }
             SelectedIdx = selectIdx;
         }
