@@ -920,6 +920,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 Log.SingletonLogger.Instance.Fatal(ex.Message);
                 Log.SingletonLogger.Instance.Debug(ex.StackTrace);
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => { IsBusy = false; }));
             }
         }
     }
