@@ -940,6 +940,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             QueryTime += " 到 ";
             QueryTime += endtime.ToString("yyyy-MM-dd HH:mm:ss");
             QueryEvents = "所有事件";
+            Is2000 = false;
 
             // This asks for up to 5000 records of all types. QueryComplete only sets Is2000 once a
             // 5001st record arrives, so this path never marks the list as incomplete.
@@ -1469,8 +1470,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
         public void DiagnosisShow()
         {
             // The diagnosis request is sent only for fault records. The type text is matched as a
-            // substring, and a null SelectedEvent throws here.
-            if (SelectedEvent.AlarmType.Contains("故障"))
+            // substring, and nothing is sent when no record or no type is available.
+            if (SelectedEvent != null && SelectedEvent.AlarmType != null && SelectedEvent.AlarmType.Contains("故障"))
             {
                 short FieldID = TcpProvider.Instance.WindFieldID;
                 short FanID = SelectedEvent.FanID;
@@ -1513,11 +1514,13 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         else if (resp is HWNTP_GET_DIAGNOSIS_DATA_RESPONSE)
                         {
                             HWNTP_GET_DIAGNOSIS_DATA_RESPONSE GetDiagnosis = resp as HWNTP_GET_DIAGNOSIS_DATA_RESPONSE;
-                            // Results 1 and 2 are treated as failures. This return skips the
-                            // IsBusy reset and the command re-query at the end.
+                            // Results 1 and 2 are treated as failures. IsBusy is reset and the
+                            // command state re-queried before returning.
                             if (GetDiagnosis.nResult == 1 || GetDiagnosis.nResult == 2)
                             {
                                 MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "获取诊断信息失败！", "提示", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                                IsBusy = false;
+                                CommandManager.InvalidateRequerySuggested();
                                 return;
                             }
                             else
