@@ -2377,7 +2377,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 // external at 23% gives 7 × (100/23 − 1) = 23.4, which truncates to 23. Because
                 // the percent was truncated when saved, the result can differ slightly from the
                 // original count.
-                InFaultsNum = (int)(ExtFaultsNum * (100.0 / ExtFaultsPercent - 1.0));
+                InFaultsNum = ExtFaultsPercent == 0 ? 0 : (int)(ExtFaultsNum * (100.0 / ExtFaultsPercent - 1.0));
                 // Skips the empty line that separates the summary from the table.
                 sr.ReadLine(); //设备空行             
                 string FanHeadLine = sr.ReadLine(); //风机ID
@@ -3215,7 +3215,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 0; i < Fans.Count; i++)
+            for (int i = 0; i < Math.Min(Fans.Count, 50); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -3248,7 +3248,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 50; i < Fans.Count; i++)
+            for (int i = 50; i < Math.Min(Fans.Count, 100); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -3280,7 +3280,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 100; i < Fans.Count; i++)
+            for (int i = 100; i < Math.Min(Fans.Count, 150); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -3874,7 +3874,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 0; i < Fans.Count; i++)
+            for (int i = 0; i < Math.Min(Fans.Count, 50); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -3907,7 +3907,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 50; i < Fans.Count; i++)
+            for (int i = 50; i < Math.Min(Fans.Count, 100); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -3939,7 +3939,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 100; i < Fans.Count; i++)
+            for (int i = 100; i < Math.Min(Fans.Count, 150); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -4923,7 +4923,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 0; i < Fans.Count; i++)
+            for (int i = 0; i < Math.Min(Fans.Count, 50); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -5011,7 +5011,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 50; i < Fans.Count; i++)
+            for (int i = 50; i < Math.Min(Fans.Count, 100); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
@@ -5045,7 +5045,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             ds.RenderAs = RenderAs.Column;
             ds.LabelEnabled = true;
             //生成dataPoints序列;;
-            for (int i = 100; i < Fans.Count; i++)
+            for (int i = 100; i < Math.Min(Fans.Count, 150); i++)
             {
                 FanModel fan = Fans[i];
                 DataPoint dp = new DataPoint();
