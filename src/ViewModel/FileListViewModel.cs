@@ -753,6 +753,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 QueryTime += " 到 ";
                 QueryTime += endtime.ToString("yyyy-MM-dd HH:mm:ss");
                 QueryEvents = "所有文件";
+                Is2000 = false;
 
                 // Asks for every file type (-1) of one device over the given window, with a limit
                 // of 5000 records. The reply is handled by QueryComplete, the same handler OnQuery
@@ -1190,12 +1191,16 @@ namespace Zaltetec.Monitoring.View.ViewModel
             try
             {
                 Process process = Process.Start(info);
-                // Polls every 100 ms until the tool has a main window, because the file name is
-                // delivered to that window. This blocks the calling thread, and it has no time
-                // limit.
-                while (process.MainWindowHandle==(IntPtr)0)
+                // Polls every 100 ms until the tool has a main window or has exited, because the
+                // file name is delivered to that window. This blocks the calling thread, and it
+                // has no time limit.
+                while (!process.HasExited && process.MainWindowHandle==(IntPtr)0)
                 {
                     Thread.Sleep(100);
+                }
+                if (process.HasExited)
+                {
+                    return;
                 }
                 // For types below 100, the last three characters of the data file name are
                 // replaced with "chn". For example, "abc.dat" becomes "abc.chn". Other types pass
@@ -1341,7 +1346,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
         public void DiagnosisShow()
         {
             //跳转到器件事后分析
-            if (SelectedFile.FileType == "故障录波")
+            if (SelectedFile != null && SelectedFile.FileType == "故障录波")
             {
                 // Diagnosis requests are sent only for fault recordings. The record is identified
                 // by wind field, device and the recording time converted to HopeTools' integer
@@ -1393,9 +1398,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                             {
                                 var re = response as HWNTP_GET_DIAGNOSIS_DATA_RESPONSE;
                                 // Result codes 1 and 2 are failures. This return happens inside
-                                // the dispatched action and skips the IsBusy reset at its end.
+                                // the dispatched action, so the IsBusy reset is done here.
                                 if (re.nResult == 1 || re.nResult == 2)
                                 {
+                                    IsBusy = false;
+                                    CommandManager.InvalidateRequerySuggested();
                                     MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "获取诊断信息失败！", "提示",
                                         MessageBoxButton.OK, MessageBoxImage.Exclamation);
                                         return;
