@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Windows;
 using Zaltetec.Monitoring.View.Provider;
@@ -21,8 +22,8 @@ namespace Zaltetec.Monitoring.View.ViewModel
             // The stored provider serves PlantName. Change notices come from both singletons,
             // whichever provider is passed.
             provider = _provider;
-            Provider.TcpProvider.Instance.PropertyChanged += Instance_PropertyChanged;
-            Provider.CldTcpProvider.Instance.PropertyChanged += Instance_PropertyChanged;
+            AddWeakHandler(Provider.TcpProvider.Instance, this);
+            AddWeakHandler(Provider.CldTcpProvider.Instance, this);
         }
 
         /// <summary>
@@ -30,10 +31,30 @@ namespace Zaltetec.Monitoring.View.ViewModel
         /// </summary>
         public HWViewModelBase()
         {
-            // The singletons hold these handlers, so every view model built stays reachable from
-            // them.
-            Provider.TcpProvider.Instance.PropertyChanged += Instance_PropertyChanged;
-            Provider.CldTcpProvider.Instance.PropertyChanged += Instance_PropertyChanged;
+            // The singletons hold these handlers weakly, so a view model built here does not stay
+            // reachable from them.
+            AddWeakHandler(Provider.TcpProvider.Instance, this);
+            AddWeakHandler(Provider.CldTcpProvider.Instance, this);
+        }
+
+        /// <summary>
+        /// 以弱引用订阅单例的属性改变事件，视图模型不再被引用后，下一次事件时退订。
+        /// </summary>
+        private static void AddWeakHandler(INotifyPropertyChanged source, HWViewModelBase target)
+        {
+            WeakReference weakTarget = new WeakReference(target);
+            PropertyChangedEventHandler handler = null;
+            handler = (sender, e) =>
+            {
+                HWViewModelBase viewModel = weakTarget.Target as HWViewModelBase;
+                if (viewModel == null)
+                {
+                    source.PropertyChanged -= handler;
+                    return;
+                }
+                viewModel.Instance_PropertyChanged(sender, e);
+            };
+            source.PropertyChanged += handler;
         }
 
         protected virtual void Instance_PropertyChanged(object sender, PropertyChangedEventArgs e)
