@@ -335,7 +335,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                         if (!int.TryParse(xe.Attribute("id").Value, out idx))
                             continue;
 
-                        DiagnosisTxt dt = new DiagnosisTxt();
+                        DiagnosisTxt dt = new DiagnosisTxt() { detail = string.Empty };
 
                         if (xe.Element("resume") != null)
                             dt.resume = xe.Element("resume").Value;
