@@ -199,7 +199,12 @@ namespace Zaltetec.Monitoring.View.ViewModel
         public void ChartColumn_MouseLeftButtonUp(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
             // This assumes the click source is a TextBlock; any other source throws on the cast.
-            string stackedColumnName = (e.Source as System.Windows.Controls.TextBlock).Text as string;
+            System.Windows.Controls.TextBlock label = e.Source as System.Windows.Controls.TextBlock;
+            if (label == null)
+            {
+                return;
+            }
+            string stackedColumnName = label.Text as string;
             foreach (FanModel fan in TcpProvider.Instance.Fans)
             {
                 if (fan.Name == stackedColumnName)
@@ -259,8 +264,9 @@ namespace Zaltetec.Monitoring.View.ViewModel
         {
             productcontrolmodel.BuildDefaultPointsColm1();
             productcontrolmodel.BuildDefaultPointsColm2();
-            // A new timer and handler are created on every call, so calling OnPlay repeatedly
-            // stacks extra one-shot refreshes.
+            // A new timer and handler are created on every call; the previous start timer is
+            // stopped first.
+            ChartTimer?.Stop();
             ChartTimer = new System.Timers.Timer(1 * 1000);
             ChartTimer.Elapsed += new ElapsedEventHandler(ChartTimer_Tick);
             ChartTimer.Start();
@@ -268,14 +274,21 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
         /// <summary>
         /// This is a one-shot delay: the first full refresh runs about a second after OnPlay, then
-        /// the periodic timers take over and this timer stops itself.
+        /// the periodic timers take over and this timer stops itself once the connection is open
+        /// and devices are known.
         /// </summary>
         private void ChartTimer_Tick(object sender, EventArgs e)
         {
+            System.Timers.Timer oneShot = (System.Timers.Timer)sender;
+            oneShot.Stop();
+            bool ready = TcpProvider.Instance.IsOpen && productcontrolmodel.DevCount != 0;
             FirstShow();
             _timer.Start();
             _timerPower.Start();
-            ChartTimer.Stop();
+            if (!ready)
+            {
+                oneShot.Start();
+            }
         }
 
         private void BuildDefaultPointsPlantGeneratCapacity()
@@ -364,11 +377,12 @@ namespace Zaltetec.Monitoring.View.ViewModel
         }
 
         /// <summary>
-        /// Stops the periodic refresh and the alarm timer. The one-shot start timer from OnPlay is
-        /// not touched.
+        /// Stops the periodic refresh, the alarm timer and the start timer from OnPlay, which
+        /// OnPlay creates again.
         /// </summary>
         public void SeriesStop(object state)
         {
+            ChartTimer?.Stop();
             _timer.Stop();
             _timerPower.Stop();
             OnStop(null);
