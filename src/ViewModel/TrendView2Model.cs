@@ -216,19 +216,18 @@ namespace Zaltetec.Monitoring.View.ViewModel
         }
         /// <summary>
         /// Whenever the provider changes, each chosen point is re-linked to the current fan object
-        /// by Fanid. If a fan is missing, FirstOrDefault gives null and the Where filters below
-        /// would throw on point.Fan.
+        /// by Fanid. If a fan is missing, the point keeps its previous fan object.
         /// </summary>
         protected override void Instance_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             base.Instance_PropertyChanged(sender, e);
             foreach (var point in Pointlist1)
             {
-                point.Fan = TcpProvider.Instance.Allfans.FirstOrDefault(fm => fm.Fanid.Equals(point.Fan.Fanid));
+                point.Fan = TcpProvider.Instance.Allfans.FirstOrDefault(fm => fm.Fanid.Equals(point.Fan.Fanid)) ?? point.Fan;
             }
             foreach (var point in Pointlist2)
             {
-                point.Fan = TcpProvider.Instance.Allfans.FirstOrDefault(fm => fm.Fanid.Equals(point.Fan.Fanid));
+                point.Fan = TcpProvider.Instance.Allfans.FirstOrDefault(fm => fm.Fanid.Equals(point.Fan.Fanid)) ?? point.Fan;
             }
             if (Mode == RealtimeTrendMode.Stop)
             {
@@ -892,8 +891,13 @@ namespace Zaltetec.Monitoring.View.ViewModel
             // The period string is expected as "start 到 end" with one space on each side of the
             // separator, as built by AfreshQuery. Substring(0, index - 1) drops the space before
             // it and index + 2 skips the separator plus the space after it. If the separator is
-            // missing, index is -1 and Substring throws.
+            // missing or comes first, the entry is rejected as a bad format.
             int index = DateTimeStr.IndexOf('到');
+            if (index < 1)
+            {
+                UIHelper.ShowTips("时间格式不正确！");
+                return;
+            }
             string startDataTimeStr = DateTimeStr.Substring(0, index - 1);
             string endDataTimeStr = DateTimeStr.Substring(index + 2, DateTimeStr.Length - index - 2);
 
