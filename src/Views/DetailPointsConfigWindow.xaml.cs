@@ -24,14 +24,13 @@ namespace Zaltetec.Monitoring.View.Views
             this.DataContext = TcpProvider.Instance;
             this.DetailSel.SelectedItems.Clear();
             // The key is spelled "DeatilPoints". Its value is a comma-separated list of indexes
-            // into PointNameList, where non-numeric entries are skipped and ElementAt throws past
-            // the end.
+            // into PointNameList, where non-numeric and out-of-range entries are skipped.
             string s = ConfigMgr.GetAppSetting("DeatilPoints");
             string[] sp = s.Split(',');
             int i = 0;
             foreach (string k in sp)
             {
-                if (int.TryParse(k, out i))
+                if (int.TryParse(k, out i) && i >= 0 && i < TcpProvider.Instance.PointNameList.Count())
                 {
                     DetailSel.SelectedItems.Add(TcpProvider.Instance.PointNameList.ElementAt(i));
                 }
