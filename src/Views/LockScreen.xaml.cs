@@ -36,6 +36,7 @@ namespace Zaltetec.Monitoring.View.Views
             AutoCloseTimer.Interval = new TimeSpan(0, 0, 10);
             AutoCloseTimer.Tick += new EventHandler(AutoCloseTimer_Tick);
             AutoCloseTimer.Start();
+            this.Closed += (s, args) => AutoCloseTimer.Stop();
 
             this.PswdInput.Focus();
         }
