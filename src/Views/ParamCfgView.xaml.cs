@@ -378,10 +378,16 @@ namespace Zaltetec.Monitoring.View.Views
 
                 MainWindowViewModel.ShowMessageBox(Application.Current.MainWindow, "最多设置3个快捷参数！","提示", MessageBoxButton.OK, MessageBoxImage.Exclamation, false);
 
-                // Undoes the tick on the selected row. This assumes the row that raised the event
-                // is the selected one, and that the row order matches ParamCfgOption. With nothing
-                // selected, the excess tick stays.
-                if (this.ParaCfgGrid.SelectedIndex != -1)
+                // Undoes the tick on the row whose check box raised the event. When that row cannot
+                // be found, falls back to the selected row, which assumes the row order matches
+                // ParamCfgOption. With neither, the excess tick stays.
+                FrameworkElement source = e.OriginalSource as FrameworkElement;
+                ParamCfgModel row = source != null ? source.DataContext as ParamCfgModel : null;
+                if (row != null)
+                {
+                    row.InQuickParam = false;
+                }
+                else if (this.ParaCfgGrid.SelectedIndex != -1)
                 {
                     (this.DataContext as ParamCfgViewModel).ParamCfgOption[this.ParaCfgGrid.SelectedIndex].InQuickParam = false;
                 }
