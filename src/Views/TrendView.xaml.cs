@@ -351,9 +351,10 @@ namespace Zaltetec.Monitoring.View.Views
                         }
                     case HistMode.Month:
                         {
-                            // Month view reloads only when the month number differs; year view
+                            // Month view reloads only when the month or year differs; year view
                             // only when the year differs.
-                            if (opendatetime.Month != this.datepicker.SelectedDate.Value.Month)
+                            if (opendatetime.Month != this.datepicker.SelectedDate.Value.Month
+                                || opendatetime.Year != this.datepicker.SelectedDate.Value.Year)
                             {
                                 viewmodel.OnMonth(null);
                             }
