@@ -40,7 +40,7 @@ namespace Zaltetec.Monitoring.View.Views
                 // 取到左边的数字
                 string subl = oldvalue.Substring(0, mid - 1);
                 //取到右边的数字
-                string subr = oldvalue.Substring(mid + 2, oldvalue.Length - mid - 2);
+                string subr = mid + 2 <= oldvalue.Length ? oldvalue.Substring(mid + 2, oldvalue.Length - mid - 2) : string.Empty;
                 DateTime dtl = DateTime.Now;
                 DateTime dtr = DateTime.Now;
                 // The fixed-range pickers still get the 24-hour default, so switching options
