@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Windows.Media;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
+using System.Runtime.InteropServices;
 namespace Zaltetec.Monitoring.View.Views
 {
     /// <summary>
@@ -12,6 +13,8 @@ namespace Zaltetec.Monitoring.View.Views
     /// </summary>
     public partial class MyMessageBox : DazzleWindow
     {
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         /// <summary>
         /// 自定义messagebox弹出框，显示纯文本内容
         /// </summary>
@@ -59,6 +62,8 @@ namespace Zaltetec.Monitoring.View.Views
             IntPtr hBmp = icBmp.GetHbitmap();
             // No palette handle and Int32Rect.Empty mean the whole bitmap is converted as is.
             ImageSource showimg = Imaging.CreateBitmapSourceFromHBitmap(hBmp, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBmp);
+            icBmp.Dispose();
             // OK shows the lone BtnSingleOK. OKCancel and every other value, such as YesNo, show
             // the OK and Cancel pair, so Yes maps to true and No maps to false.
             switch (msgboxbtn)
@@ -146,6 +151,8 @@ namespace Zaltetec.Monitoring.View.Views
             Bitmap icBmp = showicon.ToBitmap();
             IntPtr hBmp = icBmp.GetHbitmap();
             ImageSource showimg = Imaging.CreateBitmapSourceFromHBitmap(hBmp, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            DeleteObject(hBmp);
+            icBmp.Dispose();
             // Button sets other than OK fall back to the OK and Cancel pair.
             switch (msgboxbtn)
             {
