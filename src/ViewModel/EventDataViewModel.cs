@@ -1207,9 +1207,14 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 default:
                     // Custom ranges look like "start 到 end", with one space on each side of "到".
                     // The start is taken up to the character before the space, and the end begins
-                    // two characters after "到". A string with no "到" gives index -1, so Substring
-                    // throws here.
+                    // two characters after "到". A string without "到", or starting with it, is
+                    // rejected as a bad format.
                     int index = DateTimeStr.IndexOf("到");
+                    if (index < 1)
+                    {
+                        UIHelper.ShowTips("时间格式不正确");
+                        return;
+                    }
                     string starttime = DateTimeStr.Substring(0, index - 1);
                     string endtime = DateTimeStr.Substring(index + 2, DateTimeStr.Length - index - 2);
                     if (!DateTime.TryParse(starttime, out startDateTime))

@@ -964,6 +964,11 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     // is at index 17. The start is chars 0–15, with the space before '到' dropped,
                     // and the end starts at index 19, after "到 ".
                     int atPosition = DateTimeStr.IndexOf("到");
+                    if (atPosition < 1)
+                    {
+                        UIHelper.ShowTips("时间格式不正确！");
+                        return;
+                    }
                     string startDateString = DateTimeStr.Substring(0, atPosition - 1);
                     string endDateString = DateTimeStr.Substring(atPosition + 2, DateTimeStr.Length - atPosition - 2);
 

@@ -468,8 +468,13 @@ namespace Zaltetec.Monitoring.View.ViewModel
                     int i = DateTimeStr.IndexOf("到");
                     // For a custom range the text is expected as "<start> 到 <end>" with a space on
                     // each side of "到": the start ends one character before it and the end begins
-                    // two characters after it. If "到" is missing, IndexOf returns -1 and Substring
-                    // throws.
+                    // two characters after it. If "到" is missing or comes first, the text is
+                    // rejected as a bad format.
+                    if (i < 1)
+                    {
+                        UIHelper.ShowTips("时间格式不正确！");
+                        return;
+                    }
                     var startTime = DateTimeStr.Substring(0, i - 1);
                     var endTime = DateTimeStr.Substring(i + 2, DateTimeStr.Length - i - 2);
                     if (!DateTime.TryParse(startTime, out startDateTime))
