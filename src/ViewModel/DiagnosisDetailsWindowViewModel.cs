@@ -898,11 +898,16 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 Process process = Process.Start(info);
 
-                // Waits until the viewer has created its main window, because the file name is
-                // sent to that window handle.
-                while (process.MainWindowHandle == IntPtr.Zero)
+                // Waits until the viewer has created its main window or has exited, because the
+                // file name is sent to that window handle.
+                while (!process.HasExited && process.MainWindowHandle == IntPtr.Zero)
                 {
                     Thread.Sleep(100);
+                }
+                if (process.HasExited)
+                {
+                    Application.Current.Dispatcher.BeginInvoke(new Action(() => { IsBusy = false; }));
+                    return;
                 }
 
                 uint cmdc = 1;

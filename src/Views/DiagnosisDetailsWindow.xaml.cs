@@ -75,11 +75,14 @@ namespace Zaltetec.Monitoring.View.Views
             {
                 Process p = Process.Start(info);
                 // Waits for the viewer to create its main window so the file name message has a
-                // target. This blocks the UI thread, and it does not end if the process never
-                // shows a window.
-                while (p.MainWindowHandle == IntPtr.Zero)
+                // target, or to exit. This blocks the UI thread.
+                while (!p.HasExited && p.MainWindowHandle == IntPtr.Zero)
                 {
                     Thread.Sleep(100);
+                }
+                if (p.HasExited)
+                {
+                    return;
                 }
                 WindowBehaviorHelper.SendMessage(p.MainWindowHandle, (this.DataContext as DiagnosisDetailsWindowViewModel).IntllgntDgnssFile.ChnFileName, 1);
 
