@@ -50,6 +50,16 @@ namespace Zaltetec.Monitoring.View.Tests
             vm.FansDetailData[1].Name = old;
             Assert.True(vm.SendChangedToServer());
             vm.SaveCfg();
+
+            // 停用的设备在设置成功后不再显示，启用后又显示
+            vm.FansDetailData[1].IsEnable = false;
+            Assert.True(vm.SendChangedToServer());
+            vm.ShowFans();
+            Assert.DoesNotContain(TcpProvider.Instance.Fans, f => f.Fanid == 2);
+            vm.FansDetailData[1].IsEnable = true;
+            Assert.True(vm.SendChangedToServer());
+            vm.ShowFans();
+            Assert.Contains(TcpProvider.Instance.Fans, f => f.Fanid == 2);
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Threading;
+using System.Xml.Linq;
 using Xunit;
 using Zaltetec.Monitoring.Client;
 using Zaltetec.Monitoring.View.Controls;
@@ -123,6 +124,35 @@ namespace Zaltetec.Monitoring.View.Tests
             File.Delete("fanslist");
             Assert.Equal(vm.Fans.Select(f => f.Fanid * 11.0), read.Select(c => c.X));
             Assert.Equal(vm.Fans.Select(f => f.Fanid * 7.0), read.Select(c => c.Y));
+
+            // 位置文件损坏时设备仍全部显示，在默认位置
+            File.WriteAllText("fanslist", "?");
+            var fans = new TcpProvider().GetFans();
+            File.Delete("fanslist");
+            Assert.Equal(4, fans.Count);
+            Assert.All(fans, f => Assert.Equal(f.Fanid % 10 * 100.0, f.X));
+        }
+
+        /// <summary>
+        /// 协议文件中各种格式的点：32位的状态字，量程粗于1的比例，低版本协议的16位有符号值
+        /// </summary>
+        [Fact]
+        public void ProtocolPointsOfEachFormatShowTheirValues()
+        {
+            Assert.IsType<BinPoint>(ParaList.CreateParaPoint(XElement.Parse("<param format=\"bin32\" scale=\"1\" elemnum=\"1\"><bit-description><bit index=\"0\" text=\"急停\"/></bit-description></param>")));
+
+            var fan = new FanModel { FanType = 1 << 26, ProtocolVer = 1 << 20, Inialized = true };
+            ParaPointBase coarse = ParaList.CreateParaPoint(XElement.Parse("<param format=\"uint16\" scale=\"0.1\" elemnum=\"1\"/>"));
+            coarse.Fan = fan;
+            coarse.UIntValue = 12;
+            Assert.Equal("120", coarse.PointValue);
+
+            // 历史趋势的数值与表格显示的一样是有符号的
+            ParaPointBase signed = ParaList.CreateParaPoint(XElement.Parse("<param format=\"uint16\" scale=\"10\" elemnum=\"1\"/>"));
+            signed.Fan = fan;
+            signed.UIntValue = 0xFFFF;
+            Assert.Equal("-0.1", signed.PointValue);
+            Assert.Equal(-0.1, signed.GetDoubleVlaue(0xFFFF));
         }
 
         [Fact]
@@ -145,6 +175,11 @@ namespace Zaltetec.Monitoring.View.Tests
             AlarmModel alarm = vm.Alarms.Single();
             Assert.Equal("F9", alarm.FanName);
             Assert.Equal("网侧过流", alarm.Detail);
+
+            // 点表没有描述的位不列出，已描述的照常列出
+            fan.AlarmPoints.OfType<BinPoint>().First().UIntValue = 1 | 1 << 15;
+            Refresh(vm);
+            Assert.Equal("网侧过流", vm.Alarms.Single().Detail);
 
             // 通讯中断的设备：旧的故障位不再列出，且属于“通讯故障”过滤
             fan.Status = FanSts.Fail;
