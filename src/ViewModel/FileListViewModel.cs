@@ -1199,7 +1199,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 // Polls every 100 ms until the tool has a main window or has exited, because the
                 // file name is delivered to that window. This blocks the calling thread, and it
                 // has no time limit.
-                while (!process.HasExited && process.MainWindowHandle==(IntPtr)0)
+                while (!process.HasExited && process.MainWindowHandle == IntPtr.Zero)
                 {
                     Thread.Sleep(100);
                 }

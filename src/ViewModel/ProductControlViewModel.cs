@@ -204,7 +204,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 return;
             }
-            string stackedColumnName = label.Text as string;
+            string stackedColumnName = label.Text;
             foreach (FanModel fan in TcpProvider.Instance.Fans)
             {
                 if (fan.Name == stackedColumnName)
