@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Zaltetec.Monitoring.View.Util
 {
     /// <summary>
-    /// SimulateKeyboard用到的Win32键盘输入函数和结构
+    /// 用到的Win32函数和结构：SimulateKeyboard的键盘输入，图标转换后释放GDI位图
     /// </summary>
     internal static class NativeMethods
     {
@@ -61,5 +61,8 @@ namespace Zaltetec.Monitoring.View.Util
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
         public static extern short VkKeyScan(char ch);
+
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
     }
 }

@@ -1,11 +1,11 @@
 using Zaltetec.Monitoring.Controls.Dazzle;
+using Zaltetec.Monitoring.View.Util;
 using System;
 using System.Windows;
 using System.Drawing;
 using System.Windows.Media;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
-using System.Runtime.InteropServices;
 namespace Zaltetec.Monitoring.View.Views
 {
     /// <summary>
@@ -13,8 +13,6 @@ namespace Zaltetec.Monitoring.View.Views
     /// </summary>
     public partial class MyMessageBox : DazzleWindow
     {
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
         /// <summary>
         /// 自定义messagebox弹出框，显示纯文本内容
         /// </summary>
@@ -62,7 +60,7 @@ namespace Zaltetec.Monitoring.View.Views
             IntPtr hBmp = icBmp.GetHbitmap();
             // No palette handle and Int32Rect.Empty mean the whole bitmap is converted as is.
             ImageSource showimg = Imaging.CreateBitmapSourceFromHBitmap(hBmp, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            DeleteObject(hBmp);
+            NativeMethods.DeleteObject(hBmp);
             icBmp.Dispose();
             // OK shows the lone BtnSingleOK. OKCancel and every other value, such as YesNo, show
             // the OK and Cancel pair, so Yes maps to true and No maps to false.
@@ -151,7 +149,7 @@ namespace Zaltetec.Monitoring.View.Views
             Bitmap icBmp = showicon.ToBitmap();
             IntPtr hBmp = icBmp.GetHbitmap();
             ImageSource showimg = Imaging.CreateBitmapSourceFromHBitmap(hBmp, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            DeleteObject(hBmp);
+            NativeMethods.DeleteObject(hBmp);
             icBmp.Dispose();
             // Button sets other than OK fall back to the OK and Cancel pair.
             switch (msgboxbtn)

@@ -6,8 +6,8 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Timers;
 using System.Windows.Threading;
-using System.Runtime.InteropServices;
 using Zaltetec.Monitoring.Controls.Dazzle;
+using Zaltetec.Monitoring.View.Util;
 
 namespace Zaltetec.Monitoring.View.Views
 {
@@ -26,8 +26,6 @@ namespace Zaltetec.Monitoring.View.Views
         /// </summary>
         byte btTimes = 0;
         bool isDgnssTip = false;
-        [DllImport("gdi32.dll")]
-        private static extern bool DeleteObject(IntPtr hObject);
         /// <summary>
         /// isOneButton shows only Btn_One, otherwise the now/later pair; every button and the title
         /// button close the window, and "now" on a diagnosis tip first jumps to the diagnosis tab.
@@ -80,7 +78,7 @@ namespace Zaltetec.Monitoring.View.Views
             IntPtr ptrInfo = btmapInfo.GetHbitmap();
             System.Windows.Media.ImageSource imageSourceInfo = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ptrInfo, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
             MsgBoxImg.Source = imageSourceInfo;
-            DeleteObject(ptrInfo);
+            NativeMethods.DeleteObject(ptrInfo);
             btmapInfo.Dispose();
 
             // Puts the notice at the bottom right of the work area, 15 px from the right edge and
