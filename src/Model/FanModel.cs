@@ -38,8 +38,8 @@ namespace Zaltetec.Monitoring.View.Model
         public static Dictionary<stFanType, ParaList> AdapterListDic = new Dictionary<stFanType, ParaList>();
 
         /// <summary>
-        /// Set only after a point table has actually been cloned in. Until then InvaluePoints
-        /// leaves the placeholder points untouched.
+        /// Set only after a point table has actually been cloned in. Until then the points show
+        /// "---".
         /// </summary>
         public bool Inialized { get; set; }
 
@@ -171,12 +171,13 @@ namespace Zaltetec.Monitoring.View.Model
         }
 
         /// <summary>
-        /// Marks every engineering and adapter point invalid when communication is lost. Both loops
-        /// are skipped until a table has been loaded.
+        /// Marks every engineering and adapter point invalid when communication is lost. Each loop
+        /// runs only once its own table has been loaded, so the shared placeholder points are never
+        /// invalidated.
         /// </summary>
         private void InvaluePoints()
         {
-            if (Inialized && pointsLoaded && Points != null)
+            if (pointsLoaded)
             {
                 foreach (ParaPointBase item in Points)
                 {
@@ -184,7 +185,7 @@ namespace Zaltetec.Monitoring.View.Model
                 }
             }
 
-            if (Inialized && adapterPointsLoaded && AdapterPoints != null)
+            if (adapterPointsLoaded)
             {
                 foreach (ParaPointBase item in AdapterPoints)
                 {
