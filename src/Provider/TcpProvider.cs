@@ -1104,7 +1104,6 @@ namespace Zaltetec.Monitoring.View.Provider
                 }
                 IEnumerable<FanModel> visiblefans = allfans.Where(fm => fm.IsEnbaled);
                 this.Fans = new ObservableCollection<FanModel>(visiblefans);
-                OnPropertyChanged(new PropertyChangedEventArgs("Fans"));
 
             }            
         }
