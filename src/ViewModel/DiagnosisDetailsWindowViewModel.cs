@@ -904,11 +904,6 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 {
                     Thread.Sleep(100);
                 }
-                if (process.HasExited)
-                {
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() => { IsBusy = false; }));
-                    return;
-                }
 
                 uint cmdc = 1;
                 // The data file extension of three characters is replaced by "chn", so "a.dat"
@@ -917,7 +912,10 @@ namespace Zaltetec.Monitoring.View.ViewModel
                 int hmmlen = IntllgntDgnssFile.DataFileName.Length;
                 string cmdPara = IntllgntDgnssFile.DataFileName.Substring(0, IntllgntDgnssFile.DataFileName.Length - 3) + "chn";
 
-                WindowBehaviorHelper.SendMessage(process.MainWindowHandle, cmdPara, cmdc);
+                if (!process.HasExited)
+                {
+                    WindowBehaviorHelper.SendMessage(process.MainWindowHandle, cmdPara, cmdc);
+                }
 
                 Application.Current.Dispatcher.BeginInvoke(new Action(() => { IsBusy = false; }));
             }
