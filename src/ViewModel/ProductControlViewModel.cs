@@ -281,8 +281,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
         {
             System.Timers.Timer oneShot = (System.Timers.Timer)sender;
             oneShot.Stop();
-            bool ready = TcpProvider.Instance.IsOpen && productcontrolmodel.DevCount != 0;
-            FirstShow();
+            bool ready = FirstShow();
             _timer.Start();
             _timerPower.Start();
             if (!ready)
@@ -323,17 +322,20 @@ namespace Zaltetec.Monitoring.View.ViewModel
             }
         }
 
-        private void FirstShow()
+        /// <summary>
+        /// 连接打开且已知设备时刷新并启动报警定时器，返回是否已刷新。
+        /// </summary>
+        private bool FirstShow()
         {
             // Nothing starts, not even the alarm timer, until the connection is open and devices
             // are known. After that the periodic timers repeat the work.
             if (!TcpProvider.Instance.IsOpen)
             {
-                return;
+                return false;
             }
             if (productcontrolmodel.DevCount == 0)
             {
-                return;
+                return false;
             }
             OnStart(null);
             UpdataSeriesPlantGeneratCapacity();
@@ -343,6 +345,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             UpdataSeriesAdapterPower();
             UpdataConvStatistic();
             UpdataAdapterStatistic();
+            return true;
         }
 
         private void timer_Tick(object sender, EventArgs e)
