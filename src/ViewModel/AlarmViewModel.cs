@@ -46,9 +46,14 @@ namespace Zaltetec.Monitoring.View.ViewModel
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Stop-update-start under the lock keeps a slow update from overlapping the next tick
-            // and from racing OnStart or OnStop.
+            // and from racing OnStart or OnStop; a tick that was waiting while OnStop stopped the
+            // timer does nothing.
             lock (timer)
             {
+                if (!timer.Enabled)
+                {
+                    return;
+                }
                 timer.Stop();
                 UpdateAlarms();
                 timer.Start();

@@ -223,11 +223,15 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
                     // The lock waits for an in-progress timer refresh to finish before clearing,
                     // so the old turbine's entries are removed rather than interleaved with a
-                    // refresh. The next tick then fills the lists for the new turbine.
+                    // refresh. The next tick then fills the lists for the new turbine. After
+                    // OnStop both lists are null and there is nothing to clear.
                     lock (this.timer)
                     {
-                        this.DispAlarms.Clear();
-                        this.DispIntlDgns.Clear();
+                        if (this.DispAlarms != null)
+                        {
+                            this.DispAlarms.Clear();
+                            this.DispIntlDgns.Clear();
+                        }
                     }
 
                     this.NotifyPropertyChanged(() => this.ActiveFan);
@@ -396,12 +400,17 @@ namespace Zaltetec.Monitoring.View.ViewModel
         /// Runs on a thread-pool thread of System.Timers.Timer. The timer is stopped while the
         /// refresh runs and restarted afterwards, so a refresh that takes longer than the
         /// one-second interval never overlaps the next tick. The lock on the timer object
-        /// serialises this with OnStart, OnStop and the clearing done in ActiveFan.
+        /// serialises this with OnStart, OnStop and the clearing done in ActiveFan; a tick that
+        /// was waiting while OnStop stopped the timer does nothing.
         /// </summary>
         private void Timer_Elapsed(object sender, ElapsedEventArgs e)
         {
             lock (this.timer)
             {
+                if (!this.timer.Enabled)
+                {
+                    return;
+                }
                 this.timer.Stop();
                 this.UpdateAlarms();
                 this.UpdateIntlDgns();
@@ -1141,11 +1150,10 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
             public override void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
             {
-                // The parameter must be a FanModel. Any other value, or null, gives a null model
-                // and throws on the Name check.
+                // The parameter must be a FanModel. Any other value, or null, cannot be added.
                 var model = e.Parameter as FanModel;
 
-                e.CanExecute =
+                e.CanExecute = model != null &&
                     !String.IsNullOrEmpty(model.Name) &&
                     !String.IsNullOrEmpty(model.Desc) &&
                     !String.IsNullOrEmpty(model.Type);
@@ -1176,7 +1184,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
             {
                 var model = e.Parameter as FanModel;
 
-                e.CanExecute =
+                e.CanExecute = model != null &&
                     !String.IsNullOrEmpty(model.Name) &&
                     !String.IsNullOrEmpty(model.Desc) &&
                     !String.IsNullOrEmpty(model.Type);
@@ -1201,6 +1209,7 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
             public override void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)
             {
+                e.CanExecute = true;
                 e.Handled = true;
             }
 

@@ -782,12 +782,17 @@ namespace Zaltetec.Monitoring.View.ViewModel
 
         /// <summary>
         /// The timer is stopped while alarms are gathered so ticks cannot overlap. The shared lock
-        /// keeps OnStop from running in the middle of an update.
+        /// keeps OnStop from running in the middle of an update; a tick that was waiting while
+        /// OnStop stopped the timer does nothing.
         /// </summary>
         void TimerAlarms_Elapsed(object sender, ElapsedEventArgs e)
         {
             lock (timerAlarms)
             {
+                if (!timerAlarms.Enabled)
+                {
+                    return;
+                }
                 timerAlarms.Stop();
                 UpdateAlarms();
                 timerAlarms.Start();

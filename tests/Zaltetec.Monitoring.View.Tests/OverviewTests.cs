@@ -134,6 +134,23 @@ namespace Zaltetec.Monitoring.View.Tests
         }
 
         /// <summary>
+        /// 总览停止后：停止时正等锁的一次刷新不再启动计时器，换当前设备也不出错
+        /// </summary>
+        [Fact]
+        public void CurrentDeviceRefreshStaysStoppedAfterTheOverviewStops()
+        {
+            FanViewModel vm = OverviewModel();
+            vm.OnStop(null);
+            BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(FanViewModel).GetMethod("Timer_Elapsed", f).Invoke(vm, new object[] { null, null });
+            Assert.False(((System.Timers.Timer)typeof(FanViewModel).GetField("timer", f).GetValue(vm)).Enabled);
+            Assert.Null(vm.DispIntlDgns);
+
+            vm.ActiveFan = new FanModel { Fanid = 9 };
+            Assert.True(vm.ActiveFan.IsActive);
+        }
+
+        /// <summary>
         /// 协议文件中各种格式的点：32位的状态字，量程粗于1的比例，低版本协议的16位有符号值
         /// </summary>
         [Fact]
@@ -186,6 +203,11 @@ namespace Zaltetec.Monitoring.View.Tests
             Refresh(vm);
             Assert.Empty(vm.Alarms);
             Assert.True(fan.IsVisible(DisplayMode.CommFail));
+
+            // 停止时正等锁的一次刷新不再启动计时器
+            BindingFlags nonPublic = BindingFlags.NonPublic | BindingFlags.Instance;
+            typeof(AlarmViewModel).GetMethod("Timer_Elapsed", nonPublic).Invoke(vm, new object[] { null, null });
+            Assert.False(((System.Timers.Timer)typeof(AlarmViewModel).GetField("timer", nonPublic).GetValue(vm)).Enabled);
         }
     }
 }

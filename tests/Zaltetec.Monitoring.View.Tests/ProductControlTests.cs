@@ -47,6 +47,12 @@ namespace Zaltetec.Monitoring.View.Tests
 
                 // 服务器不认识的设备：通知类型1，图表保留原曲线
                 Assert.Null(vm.GetActivePowerCurve(200));
+
+                // 页面停止时正等锁的一次告警刷新不再启动计时器
+                vm.OnStop(null);
+                BindingFlags f = BindingFlags.NonPublic | BindingFlags.Instance;
+                typeof(ProductControlViewModel).GetMethod("TimerAlarms_Elapsed", f).Invoke(vm, new object[] { null, null });
+                Assert.False(((System.Timers.Timer)typeof(ProductControlViewModel).GetField("timerAlarms", f).GetValue(vm)).Enabled);
             }
             finally
             {
